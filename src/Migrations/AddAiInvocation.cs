@@ -1,0 +1,23 @@
+/*
+ * Runs when EF Core migrates the database back past this migration.
+ */
+#pragma warning disable CS8981, CA1707, SA1649, SA1314
+
+using Microsoft.EntityFrameworkCore.Migrations;
+using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
+
+namespace RenraTia.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddAiInvocation : Migration
+    {
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // Dropping the table also deletes every row stored in it, so a rollback loses that
+            // data.
+            migrationBuilder.DropTable(
+                name: "AppAiInvocations");
+        }
+    }
+}

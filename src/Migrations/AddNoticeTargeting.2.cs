@@ -1,0 +1,7 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace RenraTia.Migrations;
+
+public partial class AddNoticeTargeting : Migration
+{
+}

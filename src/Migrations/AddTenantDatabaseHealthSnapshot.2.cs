@@ -1,0 +1,15 @@
+using RenraTia.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Volo.Abp.EntityFrameworkCore;
+
+#nullable disable
+
+namespace RenraTia.Migrations;
+
+[DbContext(typeof(RenraTiaDbContext))]
+[Migration("20261108101500_AddTenantDatabaseHealthSnapshot")]
+public partial class AddTenantDatabaseHealthSnapshot : Migration
+{
+}

@@ -1,0 +1,17 @@
+#pragma warning disable CA1814 // Prefer jagged arrays over multidimensional
+
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace RenraTia.Migrations
+{
+    [DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261104033521_EducationClosure")]
+    /// <inheritdoc />
+    public partial class EducationClosure : Migration
+    {
+    }
+}

@@ -1,0 +1,37 @@
+/*
+ * Undoes the enrollment-orders schema in one Down step: the order column leaves enrollments first,
+ * then the dependent tables, then the orders table.
+ */
+using RenraTia.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace RenraTia.Migrations
+{
+    public partial class EnrollmentOrders : Migration
+    {
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // Dropping this column deletes every enrollment's order id for good.
+            migrationBuilder.DropColumn(
+                name: "OrderId",
+                table: "AppEnrollments");
+
+            migrationBuilder.DropTable(
+                name: "AppEnrollmentOrderItems");
+
+            migrationBuilder.DropTable(
+                name: "AppEnrollmentPayments");
+
+            migrationBuilder.DropTable(
+                name: "AppEnrollmentRefunds");
+
+            // AppEnrollmentOrders is dropped last, after every column and table that could
+            // reference it.
+            migrationBuilder.DropTable(
+                name: "AppEnrollmentOrders");
+        }
+    }
+}

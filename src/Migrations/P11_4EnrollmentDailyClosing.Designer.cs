@@ -1,0 +1,22 @@
+using RenraTia.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using NpgsqlTypes;
+using Volo.Abp.Data;
+using Volo.Abp.EntityFrameworkCore;
+
+#nullable disable
+
+namespace RenraTia.Migrations
+{
+    public partial class P11_4EnrollmentDailyClosing : Migration
+    {
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropTable(
+                name: "AppEnrollmentDailyClosings");
+        }
+    }
+}

@@ -1,0 +1,25 @@
+/*
+ * Declares a migration tied to RenraTiaDbContext; EF Core finds it by its Migration attribute id,
+ * whose timestamp prefix orders it among that context's migrations.
+ */
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using RenraTia.EntityFrameworkCore;
+
+#nullable disable
+
+namespace RenraTia.Migrations
+{
+    [DbContext(typeof(RenraTiaDbContext))]
+    [Migration("20261104141751_P12_3MessageSecondaryChannels")]
+    public partial class P12_3MessageSecondaryChannels : Migration
+    {
+        /// <summary>
+        /// EF Core creates migrations through a public parameterless constructor, and this one does
+        /// no setup.
+        /// </summary>
+        public P12_3MessageSecondaryChannels()
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using RenraTia.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using Volo.Abp.EntityFrameworkCore;
+
+#nullable disable
+
+namespace RenraTia.Migrations
+{
+    [DbContext(typeof(RenraTiaDbContext))]
+    [Migration("20261105150513_P16_4MetricSample")]
+    public partial class P16_4MetricSample : Migration
+    {
+        public P16_4MetricSample()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using RenraTia.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace RenraTia.Migrations
+{
+    [DbContext(typeof(RenraTiaDbContext))]
+    [Migration("20261103004610_PermissionGrantsUniqueIndex")]
+    public partial class PermissionGrantsUniqueIndex : Migration
+    {
+    }
+}

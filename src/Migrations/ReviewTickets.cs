@@ -1,0 +1,25 @@
+/*
+ * Reverts the ReviewTickets migration: EF Core calls Down when this migration is rolled back, and
+ * it drops each of the three review tables with a separate DropTable call.
+ */
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace RenraTia.Migrations
+{
+    /// <inheritdoc />
+    public partial class ReviewTickets : Migration
+    {
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropTable(
+                name: "AppReviewActions");
+
+            migrationBuilder.DropTable(
+                name: "AppReviewSteps");
+
+            migrationBuilder.DropTable(
+                name: "AppReviewTickets");
+        }
+    }
+}
