@@ -1,0 +1,57 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using RenraTia.EntityFrameworkCore;
+using RenraTia.MultiTenancy;
+using RenraTia.MultiTenancy.Provisioning;
+using Volo.Abp.Data;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.MultiTenancy;
+using Volo.Abp.Uow;
+
+namespace RenraTia.DbMigrator;
+
+public class DbMigrationService : ITransientDependency
+{
+    private readonly IServiceScopeFactory _serviceScopeFactory;
+    private readonly ICurrentTenant _currentTenant;
+    private readonly ITenantDatabaseProvisioner _provisioner;
+
+    public DbMigrationService(IServiceScopeFactory serviceScopeFactory, ICurrentTenant currentTenant, ITenantDatabaseProvisioner provisioner)
+    {
+        _serviceScopeFactory = serviceScopeFactory;
+        _currentTenant = currentTenant;
+        _provisioner = provisioner;
+    }
+
+    public async Task MigrateAsync(TextWriter output)
+    {
+        List<Guid> tenantIds;
+        using (_currentTenant.Change(null))
+        {
+            await using var scope = _serviceScopeFactory.CreateAsyncScope();
+            var dbContext = scope.ServiceProvider.GetRequiredService<RenraTiaDbContext>();
+            await dbContext.Database.MigrateAsync();
+            await output.WriteLineAsync("Host database migrated.");
+
+            using (var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>().Begin(requiresNew: true))
+            {
+                await scope.ServiceProvider.GetRequiredService<IDataSeeder>().SeedAsync(new DataSeedContext());
+                await uow.CompleteAsync();
+            }
+            await output.WriteLineAsync("Host database seeded.");
+
+            tenantIds = await dbContext.Set<TenantDatabase>().Select(x => x.TenantId).ToListAsync();
+        }
+
+        foreach (var tenantId in tenantIds)
+        {
+            await output.WriteLineAsync($"Tenant {tenantId}: database {(await _provisioner.EnsureDatabaseAsync(tenantId) ? "created" : "exists")}.");
+            var report = await _provisioner.MigrateAsync(tenantId);
+            await output.WriteLineAsync(report.Success
+                ? $"Tenant {tenantId}: migrated {report.DatabaseName} from {report.FromMigration ?? "(none)"} to {report.ToMigration}."
+                : $"Tenant {tenantId}: {report.ErrorStep} failed: {report.ErrorMessage}");
+            await _provisioner.SeedAsync(tenantId);
+            await output.WriteLineAsync($"Tenant {tenantId}: seeded.");
+        }
+    }
+}
