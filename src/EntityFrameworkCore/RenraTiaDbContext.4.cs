@@ -31,11 +31,6 @@ namespace RenraTia.EntityFrameworkCore;
 public partial class RenraTiaDbContext : AbpDbContext<RenraTiaDbContext>, ITenantManagementDbContext, IIdentityDbContext
 {
     /// <summary>
-    /// Queries stored file records, whose table and indexes are set up at the end of
-    /// ConfigureTextbookMappings.
-    /// </summary>
-    public DbSet<AppFileDescriptor> AppFileDescriptors { get; set; }
-    /// <summary>
     /// Every relationship is declared from the child side with no navigation properties, so only
     /// the foreign key columns link the tables.
     /// </summary>

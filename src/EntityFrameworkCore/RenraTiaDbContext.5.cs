@@ -51,119 +51,15 @@ using Volo.Abp.TenantManagement.EntityFrameworkCore;
 
 namespace RenraTia.EntityFrameworkCore;
 
-/// <summary>
-/// The connection string name Default is the same key RenraTiaDbContextFactory reads, so runtime
-/// and migration tooling target the same database when they load the same configuration.
-/// </summary>
-[ReplaceDbContext(typeof(IIdentityDbContext))]
-[ReplaceDbContext(typeof(ITenantManagementDbContext))]
-[ConnectionStringName("Default")]
-public class RenraTiaDbContext :
+public partial class RenraTiaDbContext :
     AbpDbContext<RenraTiaDbContext>,
     IIdentityDbContext,
     ITenantManagementDbContext
 {
-    /* Add DbSet for each Aggregate Root here. */
-
-    #region Entities from the modules
-
-    /* Notice: We only implemented IIdentityDbContext and ITenantManagementDbContext
-     * and replaced them for this DbContext. This allows you to perform JOIN
-     * queries for the entities of these modules over the repositories easily. You
-     * typically don't need that for other modules. But, if you need, you can
-     * implement the DbContext interface of the needed module and use ReplaceDbContext
-     * attribute just like IIdentityDbContext and ITenantManagementDbContext.
-     *
-     * More info: Replacing a DbContext of a module ensures that the related module
-     * uses this DbContext on runtime. Otherwise, it will use its own DbContext class.
-     */
-
-    //Identity
-    public DbSet<IdentityUser> Users { get; set; }
-    public DbSet<IdentityRole> Roles { get; set; }
-    public DbSet<IdentityClaimType> ClaimTypes { get; set; }
-    public DbSet<OrganizationUnit> OrganizationUnits { get; set; }
-    public DbSet<IdentitySecurityLog> SecurityLogs { get; set; }
-    public DbSet<IdentityLinkUser> LinkUsers { get; set; }
-    public DbSet<IdentityUserDelegation> UserDelegations { get; set; }
-    public DbSet<IdentitySession> Sessions { get; set; }
-    // Tenant Management
-    public DbSet<Tenant> Tenants { get; set; }
-    /// <summary>
-    /// Tenants and TenantConnectionStrings are the sets ITenantManagementDbContext requires. The
-    /// domain, database and content-publishing sets that follow are application entities whose
-    /// mapping is set near the end of OnModelCreating.
-    /// </summary>
-    public DbSet<TenantConnectionString> TenantConnectionStrings { get; set; }
-    public DbSet<TenantDomain> TenantDomains { get; set; }
-    public DbSet<TenantDatabase> TenantDatabases { get; set; }
-    public DbSet<ContentPublishRecord> ContentPublishRecords { get; set; }
-    public DbSet<TenantContentPublishResult> TenantContentPublishResults { get; set; }
-    public DbSet<ContentSyncState> ContentSyncStates { get; set; }
-
-    // Sessions (入口会话)
-    public DbSet<PortalLoginSession> PortalLoginSessions { get; set; }
-    public DbSet<TenantProfile> TenantProfiles { get; set; }
-    public DbSet<TenantOperationAuditLog> TenantOperationAuditLogs { get; set; }
-
-    #endregion Entities from the modules
-
-    /// <summary>
-    /// Options arrive from AddAbpDbContext at runtime or from RenraTiaDbContextFactory for
-    /// design-time tools; the constructor adds nothing of its own.
-    /// </summary>
-    public RenraTiaDbContext(DbContextOptions<RenraTiaDbContext> options)
-        : base(options)
+    private void ConfigureEducationMappings(ModelBuilder builder)
     {
-
-    }
-
-    /// <summary>
-    /// EF Core calls this once per model cache key and reuses the result for later context
-    /// instances, so anything decided here may depend only on values that key captures.
-    /// </summary>
-    protected override void OnModelCreating(ModelBuilder builder)
-    {
-        // The base model setup runs before any module or entity mapping, so later configuration
-        // builds on what it has already registered.
-        base.OnModelCreating(builder);
-
-        /* Include modules to your migration db context */
-        builder.ConfigurePermissionManagement();
-        builder.ConfigureSettingManagement();
-        builder.ConfigureBackgroundJobs();
-        builder.ConfigureAuditLogging();
-        builder.ConfigureFeatureManagement();
-        // Identity and Tenant Management must be configured in this model because the
-        // ReplaceDbContext attributes send those modules' queries to this context rather than to
-        // their own.
-        builder.ConfigureIdentity();
-        builder.ConfigureOpenIddict();
-        builder.ConfigureTenantManagement();
-        builder.ConfigureBlobStoring();
-
         /* Configure your own entities here */
         builder.ApplyConfigurationsFromAssembly(typeof(RenraTiaDbContext).Assembly);
-
-        // This block runs after ConfigurePermissionManagement, so its ToTable replaces the
-        // module's table name with the application prefix and schema. Moving it above that call
-        // would let the module's naming win again.
-        builder.Entity<PermissionGrant>(b =>
-        {
-            b.ToTable(RenraTiaConsts.DbTablePrefix + "PermissionGrants", RenraTiaConsts.DbSchema);
-        });
-
-        builder.Entity<PermissionDefinitionRecord>(b =>
-        {
-            b.ToTable(RenraTiaConsts.DbTablePrefix + "PermissionDefinitionRecords", RenraTiaConsts.DbSchema);
-        }
-        );
-
-        builder.Entity<PermissionGroupDefinitionRecord>(b =>
-        {
-            b.ToTable(RenraTiaConsts.DbTablePrefix + "PermissionGroupDefinitionRecords", RenraTiaConsts.DbSchema);
-        }
-        );
 
         // 学员实体配置
         builder.Entity<Education.Student>(b =>
@@ -172,12 +68,16 @@ public class RenraTiaDbContext :
             // Keys, lengths and relations come from EF Core conventions or from configuration
             // classes picked up by ApplyConfigurationsFromAssembly.
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Students", RenraTiaConsts.DbSchema);
+            b.HasIndex(x => x.DepartmentId);
         });
 
         // 监护人实体配置
         builder.Entity<Education.Guardian>(b =>
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Guardians", RenraTiaConsts.DbSchema);
+            b.Property(x => x.BindCode).HasMaxLength(6);
+            b.HasIndex(x => x.BindCode);
+            b.HasIndex(x => x.UserId);
         });
 
         // 课程实体配置
@@ -189,7 +89,9 @@ public class RenraTiaDbContext :
         // 班级实体配置
         builder.Entity<Education.CourseClass>(b =>
         {
-            b.ToTable(RenraTiaConsts.DbTablePrefix + "CourseClasses", RenraTiaConsts.DbSchema);
+            b.ToTable(RenraTiaConsts.DbTablePrefix + "Classes", RenraTiaConsts.DbSchema);
+            b.HasIndex(x => x.DepartmentId);
+            b.HasIndex(x => x.TermId);
         });
 
         // 学期实体配置
@@ -203,7 +105,7 @@ public class RenraTiaDbContext :
             // No relationships between the enrolment, order, payment, refund and daily-closing
             // tables are declared in this method, so their foreign keys follow conventions or the
             // assembly configuration classes.
-            b.ToTable(RenraTiaConsts.DbTablePrefix + "ClassEnrollments", RenraTiaConsts.DbSchema);
+            b.ToTable(RenraTiaConsts.DbTablePrefix + "Enrollments", RenraTiaConsts.DbSchema);
         });
 
          // 订单/支付/退款/日结
@@ -223,6 +125,7 @@ public class RenraTiaDbContext :
 
         // 教育日历：节假日
         builder.Entity<EducationHoliday>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EducationHolidays", RenraTiaConsts.DbSchema); });
+        builder.Entity<EducationHoliday>().HasIndex(x => new { x.TenantId, x.Date }).IsUnique().HasFilter("\"IsDeleted\" = false").AreNullsDistinct(false);
         // AttendanceRecord through ConsumptionAdjustRequest are lesson-delivery tables, not part
         // of the holiday calendar named in the comment above; each gets only a name and schema.
         builder.Entity<AttendanceRecord>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "AttendanceRecords", RenraTiaConsts.DbSchema); });
@@ -231,6 +134,10 @@ public class RenraTiaDbContext :
         builder.Entity<StudentLeave>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "StudentLeaves", RenraTiaConsts.DbSchema); });
         builder.Entity<LeaveApprovalStep>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "LeaveApprovalSteps", RenraTiaConsts.DbSchema); });
         builder.Entity<ConsumptionAdjustRequest>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "ConsumptionAdjustRequests", RenraTiaConsts.DbSchema); });
+    }
+
+    private void ConfigurePlatformMappings(ModelBuilder builder)
+    {
         // 多语言基础：租户支持语言 + 翻译条目（共享库 + 租户过滤）
         builder.Entity<AppLanguage>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "Languages", RenraTiaConsts.DbSchema); });
         builder.Entity<AppLocalizationText>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "LocalizationTexts", RenraTiaConsts.DbSchema); });
@@ -242,6 +149,7 @@ public class RenraTiaDbContext :
 
         // 公告（发布/已读，复用 PortalAudience 枚举受众）
         builder.Entity<SysNotice>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "Notices", RenraTiaConsts.DbSchema); });
+        builder.Entity<SysNotice>(b => { b.Property(x => x.TargetKey).HasMaxLength(128); b.HasIndex(x => new { x.TargetType, x.TargetKey }); });
         builder.Entity<SysNoticeRead>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "NoticeReads", RenraTiaConsts.DbSchema); });
 
         // 运行日志 / 导入 / 数据范围 / 后台任务
@@ -259,17 +167,21 @@ public class RenraTiaDbContext :
         builder.Entity<SavedView>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "SavedViews", RenraTiaConsts.DbSchema); });
         builder.Entity<FieldSecurityRule>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "FieldSecurityRules", RenraTiaConsts.DbSchema); });
         builder.Entity<ReportSubscription>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "ReportSubscriptions", RenraTiaConsts.DbSchema); });
+        builder.Entity<ReportSubscription>().HasIndex(x => new { x.TenantId, x.IsEnabled, x.NextRunTime });
         builder.Entity<MetricSample>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "MetricSamples", RenraTiaConsts.DbSchema); });
         builder.Entity<MetricAlertRule>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "MetricAlertRules", RenraTiaConsts.DbSchema); });
 
         // 外发通知（短信/邮件 + 推送）
         builder.Entity<MessageTemplate>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "MessageTemplates", RenraTiaConsts.DbSchema); });
         builder.Entity<MessageLog>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "MessageLogs", RenraTiaConsts.DbSchema); });
+        builder.Entity<MessageLog>().HasIndex(x => new { x.Status, x.NextRetryTime });
 
         // SaaS 订阅/套餐/计费/账单/开票与管理员助手
         builder.Entity<TenantEdition>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "TenantEditions", RenraTiaConsts.DbSchema); });
         builder.Entity<NumberSequence>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "NumberSequences", RenraTiaConsts.DbSchema); });
+        builder.Entity<NumberSequence>().HasIndex(x => new { x.TenantId, x.BizCode, x.Period }).IsUnique().AreNullsDistinct(false);
         builder.Entity<TenantSubscription>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "TenantSubscriptions", RenraTiaConsts.DbSchema); });
+        builder.Entity<TenantSubscription>().HasIndex(x => x.EndTime);
         builder.Entity<InvoiceOcrLog>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "InvoiceOcrLogs", RenraTiaConsts.DbSchema); });
         builder.Entity<ExportJob>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "ExportJobs", RenraTiaConsts.DbSchema); });
         builder.Entity<TenantSubscriptionOrder>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "TenantSubscriptionOrders", RenraTiaConsts.DbSchema); });
@@ -410,7 +322,7 @@ public class RenraTiaDbContext :
             // Subject, PublishingHouse and Textbook follow one rule: Code is unique together with
             // TenantId, while Name has a plain index. Two rows in one tenant may therefore share a
             // name but never a code.
-            b.Property(x => x.Code).IsRequired().HasMaxLength(32);
+            b.Property(x => x.Code).IsRequired().HasMaxLength(32).HasDefaultValue("");
             b.Property(x => x.EmbeddingText).HasMaxLength(8192);
             b.Property(x => x.EmbeddingModel).HasMaxLength(64);
             b.HasIndex(x => new { x.TenantId, x.Code }).IsUnique();
@@ -421,7 +333,7 @@ public class RenraTiaDbContext :
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "PublishingHouses");
             b.ConfigureByConvention();
-            b.Property(x => x.Code).IsRequired().HasMaxLength(32);
+            b.Property(x => x.Code).IsRequired().HasMaxLength(32).HasDefaultValue("");
             b.HasIndex(x => new { x.TenantId, x.Code }).IsUnique();
             b.HasIndex(x => new { x.TenantId, x.Name });
             b.HasIndex(x => new { x.TenantId, x.SupplierCode });
@@ -431,7 +343,7 @@ public class RenraTiaDbContext :
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Textbooks");
             b.ConfigureByConvention();
-            b.Property(x => x.Code).IsRequired().HasMaxLength(32);
+            b.Property(x => x.Code).IsRequired().HasMaxLength(32).HasDefaultValue("");
             b.Property(x => x.Isbn).HasMaxLength(32);
             // AI 向量化快照与输出文本边界
             b.Property(x => x.EmbeddingText).HasMaxLength(8192);
@@ -452,7 +364,7 @@ public class RenraTiaDbContext :
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Volumes");
             b.ConfigureByConvention();
-            b.Property(x => x.Code).IsRequired().HasMaxLength(32);
+            b.Property(x => x.Code).IsRequired().HasMaxLength(32).HasDefaultValue("");
             // AI 向量化快照与输出文本边界
             b.Property(x => x.EmbeddingText).HasMaxLength(8192);
             b.Property(x => x.EmbeddingModel).HasMaxLength(64);
@@ -467,7 +379,7 @@ public class RenraTiaDbContext :
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Units");
             b.ConfigureByConvention();
-            b.Property(x => x.Code).IsRequired().HasMaxLength(32);
+            b.Property(x => x.Code).IsRequired().HasMaxLength(32).HasDefaultValue("");
             // AI 向量化快照与输出文本边界
             b.Property(x => x.EmbeddingText).HasMaxLength(8192);
             b.Property(x => x.EmbeddingModel).HasMaxLength(64);

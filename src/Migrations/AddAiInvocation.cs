@@ -9,8 +9,15 @@ using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
+    [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261109150000_AddAiInvocation")]
     public partial class AddAiInvocation : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppAiInvocations.
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

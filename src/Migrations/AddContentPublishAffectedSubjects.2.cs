@@ -17,8 +17,6 @@ using Volo.Abp.TenantManagement;
 
 namespace RenraTia.Migrations
 {
-    [DbContext(typeof(RenraTiaDbContext))]
-    [Migration("20261106105118_AddContentPublishAffectedSubjects")]
     public partial class AddContentPublishAffectedSubjects : Migration
     {
     }

@@ -12,6 +12,11 @@ namespace RenraTia.Migrations
 {
     public partial class AddImportSessions : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppImportSessions, AppImportSessionRows.
+        }
+
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.DropTable(

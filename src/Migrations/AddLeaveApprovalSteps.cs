@@ -8,8 +8,29 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations;
 
 /// <inheritdoc />
+[Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+[Migration("20261106120000_AddLeaveApprovalSteps")]
 public partial class AddLeaveApprovalSteps : Migration
 {
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        migrationBuilder.AddColumn<int>(
+            name: "CurrentStepIndex",
+            table: "AppStudentLeaves",
+            type: "integer",
+            nullable: false,
+            defaultValue: 0);
+
+        migrationBuilder.AddColumn<int>(
+            name: "TotalSteps",
+            table: "AppStudentLeaves",
+            type: "integer",
+            nullable: false,
+            defaultValue: 0);
+
+        // TODO(M2): CreateTable AppLeaveApprovalSteps.
+    }
+
     /// <inheritdoc />
     protected override void Down(MigrationBuilder migrationBuilder)
     {

@@ -8,8 +8,6 @@ using Microsoft.EntityFrameworkCore.Migrations.Operations.Builders;
 
 namespace RenraTia.Migrations;
 
-[DbContext(typeof(RenraTiaDbContext))]
-[Migration("20261108163000_AddPortalLoginSessions")]
 public partial class AddPortalLoginSessions : Migration
 {
 }

@@ -15,6 +15,11 @@ namespace RenraTia.Migrations;
 [Migration("20261108163000_AddPortalLoginSessions")]
 public partial class AddPortalLoginSessions : Migration
 {
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        // TODO(M2): CreateTable AppPortalLoginSessions.
+    }
+
     /// <summary>
     /// Runs when the database is migrated back past this migration; dropping the table also
     /// discards every row stored in it.

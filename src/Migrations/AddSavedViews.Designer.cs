@@ -8,6 +8,11 @@ namespace RenraTia.Migrations;
 
 public partial class AddSavedViews : Migration
 {
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        // TODO(M2): CreateTable AppSavedViews.
+    }
+
     protected override void Down(MigrationBuilder migrationBuilder)
     {
         migrationBuilder.DropTable(name: "AppSavedViews");

@@ -8,8 +8,29 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace RenraTia.Migrations;
 
+[Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+[Migration("20261109100000_AddScheduledJobRuns")]
 public partial class AddScheduledJobRuns : Migration
 {
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        migrationBuilder.AddColumn<int>(
+            name: "MaxRetryCount",
+            table: "AppScheduledJobs",
+            type: "integer",
+            nullable: false,
+            defaultValue: 0);
+
+        migrationBuilder.AddColumn<int>(
+            name: "RetryCount",
+            table: "AppScheduledJobs",
+            type: "integer",
+            nullable: false,
+            defaultValue: 0);
+
+        // TODO(M2): CreateTable AppScheduledJobRuns.
+    }
+
     protected override void Down(MigrationBuilder migrationBuilder)
     {
         migrationBuilder.DropTable(

@@ -18,5 +18,15 @@ namespace RenraTia.Migrations
         public AddTenantBrandDisplayName()
         {
         }
+
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): AddColumn BrandDisplayName on AppTenantProfiles.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): inverse of Up.
+        }
     }
 }

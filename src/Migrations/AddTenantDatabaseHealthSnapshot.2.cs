@@ -8,8 +8,6 @@ using Volo.Abp.EntityFrameworkCore;
 
 namespace RenraTia.Migrations;
 
-[DbContext(typeof(RenraTiaDbContext))]
-[Migration("20261108101500_AddTenantDatabaseHealthSnapshot")]
 public partial class AddTenantDatabaseHealthSnapshot : Migration
 {
 }

@@ -15,6 +15,12 @@ namespace RenraTia.Migrations
 {
     public partial class AddTenantIsolation : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppTenantDomains, AppTenantDatabases, AppTenantContentPublishResults,
+            // AppContentSyncStates, AppContentPublishRecords (without AffectedSubjectIds).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -13,6 +13,11 @@ namespace RenraTia.Migrations
     [Migration("20261102125041_BillingStatements")]
     public partial class BillingStatements : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppBillingStatements.
+        }
+
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             // Dropping the table also deletes every row it holds.

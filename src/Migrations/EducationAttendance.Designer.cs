@@ -5,12 +5,16 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
-using Volo.Abp.EntityFrameworkCore.Migrations;
 
 namespace RenraTia.Migrations
 {
     public partial class EducationAttendance : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppConsumptionLogs, AppAttendanceRecords.
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -11,6 +11,19 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     public partial class EducationClosure : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<bool>(
+                name: "IsMakeup",
+                table: "AppLessons",
+                type: "boolean",
+                nullable: false,
+                defaultValue: false);
+
+            // TODO(M2): CreateTable AppStudentLeaves (without CurrentStepIndex, TotalSteps),
+            // AppLessonReviews, AppConsumptionAdjustRequests.
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

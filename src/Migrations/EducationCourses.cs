@@ -11,6 +11,12 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     public partial class EducationCourses : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppEnrollments (without OrderId), AppCourses, AppClasses
+            // (without DepartmentId, TermId).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -9,8 +9,23 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
+    [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261104010000_EducationSchedules")]
     public partial class EducationSchedules : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppScheduleRules, AppLessons (without IsMakeup),
+            // AppEducationHolidays (TenantId, Date, IsDeleted).
+
+            migrationBuilder.CreateIndex(
+                name: "IX_AppEducationHolidays_TenantId_Date",
+                table: "AppEducationHolidays",
+                columns: new[] { "TenantId", "Date" },
+                unique: true)
+                .Annotation("Npgsql:NullsDistinct", false);
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -8,8 +8,16 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
+    [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261103233000_EducationStudents")]
     public partial class EducationStudents : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppStudents (without DepartmentId), AppGuardians (without
+            // BindCode, UserId).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -11,6 +11,18 @@ namespace RenraTia.Migrations
 {
     public partial class EnrollmentOrders : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppEnrollmentOrders, then AppEnrollmentRefunds,
+            // AppEnrollmentPayments, AppEnrollmentOrderItems.
+
+            migrationBuilder.AddColumn<Guid>(
+                name: "OrderId",
+                table: "AppEnrollments",
+                type: "uuid",
+                nullable: true);
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

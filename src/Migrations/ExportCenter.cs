@@ -8,8 +8,15 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations;
 
 /// <inheritdoc />
+[Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+[Migration("20261103130000_ExportCenter")]
 public partial class ExportCenter : Migration
 {
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        // TODO(M2): CreateTable AppExportJobs.
+    }
+
     /// <inheritdoc />
     protected override void Down(MigrationBuilder migrationBuilder)
     {

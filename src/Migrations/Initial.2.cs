@@ -21,6 +21,18 @@ namespace RenraTia.Migrations
     [Migration("20261102104311_Initial")]
     public partial class Initial : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): create every Abp* table (the helpers below for AbpOrganizationUnitRoles,
+            // AbpTenantConnectionStrings and AbpUserLogins) and every App* table, column and index
+            // no later migration names, in the shape later migrations expect.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): drop every table Up creates, dependents first.
+        }
+
         /// <summary>
         /// Adds a composite key over both link columns and two foreign keys. Deleting either the
         /// organization unit or the role removes the link row.

@@ -8,8 +8,6 @@ using Volo.Abp.EntityFrameworkCore;
 
 namespace RenraTia.Migrations
 {
-    [DbContext(typeof(RenraTiaDbContext))]
-    [Migration("20261102132038_InvoiceRequests")]
     public partial class InvoiceRequests : Migration
     {
     }

@@ -13,6 +13,11 @@ namespace RenraTia.Migrations
     [Migration("20261102132038_InvoiceRequests")]
     public partial class InvoiceRequests : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppInvoiceRequests (without SourceFileId).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -23,5 +23,15 @@ namespace RenraTia.Migrations
         public LocalizationManagement()
         {
         }
+
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppLanguages, AppLocalizationTexts.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): inverse of Up.
+        }
     }
 }

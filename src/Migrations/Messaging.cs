@@ -9,8 +9,15 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
+    [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261103012000_Messaging")]
     public partial class Messaging : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppMessageTemplates, AppMessageLogs (with Status).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -9,5 +9,15 @@ namespace RenraTia.Migrations
     [Migration("20261103050558_NumberingAndTenantCode")]
     public partial class NumberingAndTenantCode : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppNumberSequences with its unique (TenantId, BizCode, Period)
+            // index; AbpTenants gets Code.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): inverse of Up.
+        }
     }
 }

@@ -11,8 +11,15 @@ using Volo.Abp.EntityFrameworkCore;
 
 namespace RenraTia.Migrations
 {
+    [DbContext(typeof(RenraTiaDbContext))]
+    [Migration("20261104100000_P11_4EnrollmentDailyClosing")]
     public partial class P11_4EnrollmentDailyClosing : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppEnrollmentDailyClosings.
+        }
+
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.DropTable(

@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations;
 
 /// <inheritdoc />
-[DbContext(typeof(RenraTiaDbContext))]
-[Migration("20261104122712_P12_2HolidayUniqueFilter")]
 public partial class P12_2HolidayUniqueFilter : Migration
 {
 }

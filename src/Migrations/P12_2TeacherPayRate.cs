@@ -10,8 +10,15 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
+    [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261104130000_P12_2TeacherPayRate")]
     public partial class P12_2TeacherPayRate : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppTeacherPayRates (without InstructorTitle).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

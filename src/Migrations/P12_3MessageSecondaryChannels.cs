@@ -21,5 +21,15 @@ namespace RenraTia.Migrations
         public P12_3MessageSecondaryChannels()
         {
         }
+
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): the secondary-channel columns of AppMessageTemplates / AppMessageLogs.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): inverse of Up.
+        }
     }
 }

@@ -9,8 +9,21 @@ using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
+    [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261105020000_P13_1Instructor")]
     public partial class P13_1Instructor : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<string>(
+                name: "InstructorTitle",
+                table: "AppTeacherPayRates",
+                type: "text",
+                nullable: true);
+
+            // TODO(M2): CreateTable AppInstructors.
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

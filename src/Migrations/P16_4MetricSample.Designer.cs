@@ -16,5 +16,15 @@ namespace RenraTia.Migrations
         public P16_4MetricSample()
         {
         }
+
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppMetricSamples.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): inverse of Up.
+        }
     }
 }

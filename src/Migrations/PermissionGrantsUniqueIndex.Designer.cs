@@ -12,5 +12,14 @@ namespace RenraTia.Migrations
     [Migration("20261103004610_PermissionGrantsUniqueIndex")]
     public partial class PermissionGrantsUniqueIndex : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): the unique permission-grant index of the model.
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): inverse of Up.
+        }
     }
 }

@@ -8,8 +8,43 @@ using Volo.Abp.EntityFrameworkCore;
 
 namespace RenraTia.Migrations
 {
+    [DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
+    [Migration("20261102113000_Platform")]
     public partial class Platform : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<string>(
+                name: "BlobName",
+                table: "AppFileDescriptors",
+                type: "character varying(64)",
+                maxLength: 64,
+                nullable: true);
+
+            migrationBuilder.AddColumn<DateTime>(
+                name: "CreationTime",
+                table: "AppFileDescriptors",
+                type: "timestamp with time zone",
+                nullable: false,
+                defaultValue: new DateTime(1, 1, 1, 0, 0, 0, 0, DateTimeKind.Unspecified));
+
+            migrationBuilder.AddColumn<Guid>(
+                name: "CreatorId",
+                table: "AppFileDescriptors",
+                type: "uuid",
+                nullable: true);
+
+            migrationBuilder.AddColumn<long>(
+                name: "Size",
+                table: "AppFileDescriptors",
+                type: "bigint",
+                nullable: false,
+                defaultValue: 0L);
+
+            // TODO(M2): CreateTable AppNotices (with TargetUserId), AppNoticeReads, AppPositions,
+            // AppScheduledJobs, AppUserDataScopes.
+        }
+
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.DropTable(

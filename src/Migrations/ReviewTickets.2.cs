@@ -1,11 +1,7 @@
 using RenraTia.EntityFrameworkCore;
-using RenraTia.Enums;
-using RenraTia.Metadata;
-using RenraTia.ReviewTickets;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
-using Volo.Abp.EntityFrameworkCore.Metadata;
 
 #nullable disable
 

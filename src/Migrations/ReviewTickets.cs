@@ -9,6 +9,11 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     public partial class ReviewTickets : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // TODO(M2): CreateTable AppReviewTickets, AppReviewSteps, AppReviewActions.
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

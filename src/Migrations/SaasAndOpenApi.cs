@@ -9,6 +9,18 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     public partial class SaasAndOpenApi : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<Guid>(
+                name: "TenantId",
+                table: "AppFileDescriptors",
+                type: "uuid",
+                nullable: true);
+
+            // TODO(M2): CreateTable AppApiCallLogs, AppApiClients, AppTenantEditions,
+            // AppTenantSubscriptions (with EndTime).
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -12,6 +12,34 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     public partial class SubscriptionBilling : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<DateTime>(
+                name: "DowngradedAt",
+                table: "AppTenantSubscriptions",
+                type: "timestamp with time zone",
+                nullable: true);
+
+            migrationBuilder.AddColumn<DateTime>(
+                name: "LastReminderAt",
+                table: "AppTenantSubscriptions",
+                type: "timestamp with time zone",
+                nullable: true);
+
+            migrationBuilder.AddColumn<int>(
+                name: "LastReminderDays",
+                table: "AppTenantSubscriptions",
+                type: "integer",
+                nullable: true);
+
+            // TODO(M2): CreateTable AppTenantSubscriptionOrders.
+
+            migrationBuilder.CreateIndex(
+                name: "IX_AppTenantSubscriptions_EndTime",
+                table: "AppTenantSubscriptions",
+                column: "EndTime");
+        }
+
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {

@@ -1,0 +1,6 @@
+// Export jobs.
+using Volo.Abp.Domain.Entities;
+
+namespace RenraTia.Platform.Exporting;
+
+public class ExportJob : Entity<Guid>;
