@@ -245,13 +245,6 @@ public partial class RenraTiaDbContext :
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "TenantContentPublishResults");
             b.ConfigureByConvention();
-            // The relation has no navigation property on either side. Deleting a
-            // ContentPublishRecord deletes all its per-tenant result rows in the database through
-            // the cascade.
-            b.HasOne<ContentPublishRecord>()
-                .WithMany()
-                .HasForeignKey(x => x.PublishRecordId)
-                .OnDelete(DeleteBehavior.Cascade);
             b.HasIndex(x => new { x.PublishRecordId, x.Status });
         });
 

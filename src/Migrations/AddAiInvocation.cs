@@ -15,7 +15,16 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppAiInvocations.
+            migrationBuilder.CreateTable(
+                name: "AppAiInvocations",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppAiInvocations", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

@@ -14,7 +14,27 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppImportSessions, AppImportSessionRows.
+            migrationBuilder.CreateTable(
+                name: "AppImportSessions",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppImportSessions", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppImportSessionRows",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppImportSessionRows", x => x.Id);
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)

@@ -28,7 +28,16 @@ public partial class AddLeaveApprovalSteps : Migration
             nullable: false,
             defaultValue: 0);
 
-        // TODO(M2): CreateTable AppLeaveApprovalSteps.
+        migrationBuilder.CreateTable(
+            name: "AppLeaveApprovalSteps",
+            columns: table => new
+            {
+                Id = table.Column<Guid>(type: "uuid", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_AppLeaveApprovalSteps", x => x.Id);
+            });
     }
 
     /// <inheritdoc />

@@ -17,7 +17,42 @@ public partial class AddPortalLoginSessions : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {
-        // TODO(M2): CreateTable AppPortalLoginSessions.
+        migrationBuilder.CreateTable(
+            name: "AppPortalLoginSessions",
+            columns: table => new
+            {
+                Id = table.Column<Guid>(type: "uuid", nullable: false),
+                TenantId = table.Column<Guid>(type: "uuid", nullable: true),
+                UserId = table.Column<Guid>(type: "uuid", nullable: true),
+                Portal = table.Column<string>(type: "character varying(16)", maxLength: 16, nullable: false),
+                Result = table.Column<string>(type: "character varying(16)", maxLength: 16, nullable: false),
+                UserName = table.Column<string>(type: "character varying(256)", maxLength: 256, nullable: true),
+                CloseReason = table.Column<string>(type: "character varying(16)", maxLength: 16, nullable: true),
+                ClientIpAddress = table.Column<string>(type: "character varying(64)", maxLength: 64, nullable: true),
+                BrowserInfo = table.Column<string>(type: "character varying(512)", maxLength: 512, nullable: true),
+                FailReason = table.Column<string>(type: "character varying(256)", maxLength: 256, nullable: true),
+                LoginTime = table.Column<DateTime>(type: "timestamp with time zone", nullable: false),
+                LogoutTime = table.Column<DateTime>(type: "timestamp with time zone", nullable: true)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_AppPortalLoginSessions", x => x.Id);
+            });
+
+        migrationBuilder.CreateIndex(
+            name: "IX_AppPortalLoginSessions_LoginTime",
+            table: "AppPortalLoginSessions",
+            column: "LoginTime");
+
+        migrationBuilder.CreateIndex(
+            name: "IX_AppPortalLoginSessions_LogoutTime",
+            table: "AppPortalLoginSessions",
+            column: "LogoutTime");
+
+        migrationBuilder.CreateIndex(
+            name: "IX_AppPortalLoginSessions_TenantId_UserId",
+            table: "AppPortalLoginSessions",
+            columns: new[] { "TenantId", "UserId" });
     }
 
     /// <summary>

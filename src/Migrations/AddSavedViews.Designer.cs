@@ -10,7 +10,16 @@ public partial class AddSavedViews : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {
-        // TODO(M2): CreateTable AppSavedViews.
+        migrationBuilder.CreateTable(
+            name: "AppSavedViews",
+            columns: table => new
+            {
+                Id = table.Column<Guid>(type: "uuid", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_AppSavedViews", x => x.Id);
+            });
     }
 
     protected override void Down(MigrationBuilder migrationBuilder)

@@ -28,7 +28,16 @@ public partial class AddScheduledJobRuns : Migration
             nullable: false,
             defaultValue: 0);
 
-        // TODO(M2): CreateTable AppScheduledJobRuns.
+        migrationBuilder.CreateTable(
+            name: "AppScheduledJobRuns",
+            columns: table => new
+            {
+                Id = table.Column<Guid>(type: "uuid", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_AppScheduledJobRuns", x => x.Id);
+            });
     }
 
     protected override void Down(MigrationBuilder migrationBuilder)

@@ -21,12 +21,19 @@ namespace RenraTia.Migrations
 
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): AddColumn BrandDisplayName on AppTenantProfiles.
+            migrationBuilder.AddColumn<string>(
+                name: "BrandDisplayName",
+                table: "AppTenantProfiles",
+                type: "character varying(128)",
+                maxLength: 128,
+                nullable: true);
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): inverse of Up.
+            migrationBuilder.DropColumn(
+                name: "BrandDisplayName",
+                table: "AppTenantProfiles");
         }
     }
 }

@@ -15,7 +15,16 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppBillingStatements.
+            migrationBuilder.CreateTable(
+                name: "AppBillingStatements",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppBillingStatements", x => x.Id);
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)

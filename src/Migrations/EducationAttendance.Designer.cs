@@ -12,7 +12,27 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppConsumptionLogs, AppAttendanceRecords.
+            migrationBuilder.CreateTable(
+                name: "AppConsumptionLogs",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppConsumptionLogs", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppAttendanceRecords",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppAttendanceRecords", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

@@ -20,8 +20,38 @@ namespace RenraTia.Migrations
                 nullable: false,
                 defaultValue: false);
 
-            // TODO(M2): CreateTable AppStudentLeaves (without CurrentStepIndex, TotalSteps),
-            // AppLessonReviews, AppConsumptionAdjustRequests.
+            migrationBuilder.CreateTable(
+                name: "AppStudentLeaves",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppStudentLeaves", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppLessonReviews",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppLessonReviews", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppConsumptionAdjustRequests",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppConsumptionAdjustRequests", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

@@ -13,8 +13,38 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppEnrollments (without OrderId), AppCourses, AppClasses
-            // (without DepartmentId, TermId).
+            migrationBuilder.CreateTable(
+                name: "AppEnrollments",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppEnrollments", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppCourses",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppCourses", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppClasses",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppClasses", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

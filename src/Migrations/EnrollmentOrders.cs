@@ -13,8 +13,49 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppEnrollmentOrders, then AppEnrollmentRefunds,
-            // AppEnrollmentPayments, AppEnrollmentOrderItems.
+            migrationBuilder.CreateTable(
+                name: "AppEnrollmentOrders",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppEnrollmentOrders", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppEnrollmentRefunds",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppEnrollmentRefunds", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppEnrollmentPayments",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppEnrollmentPayments", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppEnrollmentOrderItems",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppEnrollmentOrderItems", x => x.Id);
+                });
 
             migrationBuilder.AddColumn<Guid>(
                 name: "OrderId",

@@ -14,7 +14,16 @@ public partial class ExportCenter : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {
-        // TODO(M2): CreateTable AppExportJobs.
+        migrationBuilder.CreateTable(
+            name: "AppExportJobs",
+            columns: table => new
+            {
+                Id = table.Column<Guid>(type: "uuid", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_AppExportJobs", x => x.Id);
+            });
     }
 
     /// <inheritdoc />

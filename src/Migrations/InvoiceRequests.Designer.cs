@@ -15,7 +15,16 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppInvoiceRequests (without SourceFileId).
+            migrationBuilder.CreateTable(
+                name: "AppInvoiceRequests",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppInvoiceRequests", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

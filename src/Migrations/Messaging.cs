@@ -15,7 +15,28 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppMessageTemplates, AppMessageLogs (with Status).
+            migrationBuilder.CreateTable(
+                name: "AppMessageTemplates",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppMessageTemplates", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppMessageLogs",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false),
+                    Status = table.Column<int>(type: "integer", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppMessageLogs", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

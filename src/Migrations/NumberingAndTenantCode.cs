@@ -11,13 +11,44 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppNumberSequences with its unique (TenantId, BizCode, Period)
-            // index; AbpTenants gets Code.
+            migrationBuilder.CreateTable(
+                name: "AppNumberSequences",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false),
+                    TenantId = table.Column<Guid>(type: "uuid", nullable: true),
+                    BizCode = table.Column<string>(type: "text", nullable: false),
+                    Period = table.Column<string>(type: "text", nullable: false),
+                    CurrentValue = table.Column<long>(type: "bigint", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppNumberSequences", x => x.Id);
+                });
+
+            migrationBuilder.CreateIndex(
+                name: "IX_AppNumberSequences_TenantId_BizCode_Period",
+                table: "AppNumberSequences",
+                columns: new[] { "TenantId", "BizCode", "Period" },
+                unique: true)
+                .Annotation("Npgsql:NullsDistinct", false);
+
+            migrationBuilder.AddColumn<string>(
+                name: "Code",
+                table: "AbpTenants",
+                type: "character varying(16)",
+                maxLength: 16,
+                nullable: true);
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): inverse of Up.
+            migrationBuilder.DropColumn(
+                name: "Code",
+                table: "AbpTenants");
+
+            migrationBuilder.DropTable(
+                name: "AppNumberSequences");
         }
     }
 }

@@ -17,7 +17,16 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppEnrollmentDailyClosings.
+            migrationBuilder.CreateTable(
+                name: "AppEnrollmentDailyClosings",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppEnrollmentDailyClosings", x => x.Id);
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)

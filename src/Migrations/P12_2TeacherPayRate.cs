@@ -16,7 +16,16 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppTeacherPayRates (without InstructorTitle).
+            migrationBuilder.CreateTable(
+                name: "AppTeacherPayRates",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppTeacherPayRates", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

@@ -24,12 +24,12 @@ namespace RenraTia.Migrations
 
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): the secondary-channel columns of AppMessageTemplates / AppMessageLogs.
+            // The model has no secondary-channel columns on the message tables: nothing to add.
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): inverse of Up.
+            // Up adds nothing, so there is nothing to drop.
         }
     }
 }

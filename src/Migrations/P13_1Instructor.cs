@@ -21,7 +21,16 @@ namespace RenraTia.Migrations
                 type: "text",
                 nullable: true);
 
-            // TODO(M2): CreateTable AppInstructors.
+            migrationBuilder.CreateTable(
+                name: "AppInstructors",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppInstructors", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

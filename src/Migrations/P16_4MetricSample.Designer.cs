@@ -19,12 +19,22 @@ namespace RenraTia.Migrations
 
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppMetricSamples.
+            migrationBuilder.CreateTable(
+                name: "AppMetricSamples",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppMetricSamples", x => x.Id);
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): inverse of Up.
+            migrationBuilder.DropTable(
+                name: "AppMetricSamples");
         }
     }
 }

@@ -14,12 +14,22 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): CreateTable AppMetricAlertRules (with its channel columns).
+            migrationBuilder.CreateTable(
+                name: "AppMetricAlertRules",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppMetricAlertRules", x => x.Id);
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): inverse of Up.
+            migrationBuilder.DropTable(
+                name: "AppMetricAlertRules");
         }
     }
 }

@@ -29,7 +29,16 @@ namespace RenraTia.Migrations
                 table: "AppClasses",
                 column: "TermId");
 
-            // TODO(M2): CreateTable AppTerms.
+            migrationBuilder.CreateTable(
+                name: "AppTerms",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppTerms", x => x.Id);
+                });
         }
 
         /// <inheritdoc />

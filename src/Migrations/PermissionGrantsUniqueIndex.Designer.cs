@@ -14,12 +14,19 @@ namespace RenraTia.Migrations
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): the unique permission-grant index of the model.
+            migrationBuilder.CreateIndex(
+                name: "UX_AbpPermissionGrants_UniqueGrant",
+                table: "AbpPermissionGrants",
+                columns: new[] { "TenantId", "Name", "ProviderName", "ProviderKey" },
+                unique: true)
+                .Annotation("Npgsql:NullsDistinct", false);
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // TODO(M2): inverse of Up.
+            migrationBuilder.DropIndex(
+                name: "UX_AbpPermissionGrants_UniqueGrant",
+                table: "AbpPermissionGrants");
         }
     }
 }

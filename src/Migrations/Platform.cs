@@ -41,8 +41,61 @@ namespace RenraTia.Migrations
                 nullable: false,
                 defaultValue: 0L);
 
-            // TODO(M2): CreateTable AppNotices (with TargetUserId), AppNoticeReads, AppPositions,
-            // AppScheduledJobs, AppUserDataScopes.
+            migrationBuilder.CreateTable(
+                name: "AppUserDataScopes",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppUserDataScopes", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppScheduledJobs",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppScheduledJobs", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppPositions",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppPositions", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppNotices",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false),
+                    TargetUserId = table.Column<Guid>(type: "uuid", nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppNotices", x => x.Id);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "AppNoticeReads",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppNoticeReads", x => x.Id);
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)

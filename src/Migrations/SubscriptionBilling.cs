@@ -32,7 +32,16 @@ namespace RenraTia.Migrations
                 type: "integer",
                 nullable: true);
 
-            // TODO(M2): CreateTable AppTenantSubscriptionOrders.
+            migrationBuilder.CreateTable(
+                name: "AppTenantSubscriptionOrders",
+                columns: table => new
+                {
+                    Id = table.Column<Guid>(type: "uuid", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_AppTenantSubscriptionOrders", x => x.Id);
+                });
 
             migrationBuilder.CreateIndex(
                 name: "IX_AppTenantSubscriptions_EndTime",
