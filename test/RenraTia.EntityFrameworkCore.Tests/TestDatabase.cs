@@ -40,6 +40,7 @@ public class TestDatabase : IAsyncLifetime
                     ["Abp:Telemetry:IsEnabled"] = "false",
                 }.Concat(Settings()))
                 .Build()));
+        ConfigureServices(Application.Services);
         await Application.InitializeAsync();
         if (Migrated)
         {
@@ -48,6 +49,8 @@ public class TestDatabase : IAsyncLifetime
     }
 
     protected virtual IEnumerable<KeyValuePair<string, string?>> Settings() => [];
+
+    protected virtual void ConfigureServices(IServiceCollection services) { }
 
     public async Task WithContextAsync(Func<RenraTiaDbContext, Task> action)
     {

@@ -3,8 +3,8 @@
  * with what pg_catalog reports for the public schema, and lists migrations found on only one side.
  * CompareAsync drives the work: it builds the model view from a short-lived context, reads the
  * live catalog over a raw Npgsql connection, and reads the migration history. It then diffs tables
- * by name and hands each table present on both sides to BuildTableDiff. Every name lookup uses
- * case-insensitive dictionaries and sets, so names that differ only in case count as the same. The
+ * by name and hands each table present on both sides to BuildTableDiff. Name lookups are
+ * case-insensitive, except columns, which PostgreSQL keeps apart when only their case differs. The
  * migrations history table is dropped from both views, so it never appears as extra or missing.
  */
 using System;
@@ -231,7 +231,7 @@ public class PostgreSqlSchemaComparer : IDatabaseSchemaComparer, ITransientDepen
                 tables.Add(tableName);
                 // Each table gets an empty column map and index list here; the later readers fill
                 // them, and CompareAsync relies on their presence.
-                columns[tableName] = new Dictionary<string, ColumnDto>(StringComparer.OrdinalIgnoreCase);
+                columns[tableName] = new Dictionary<string, ColumnDto>(StringComparer.Ordinal);
                 indexes[tableName] = new List<IndexDto>();
             }
         }
@@ -463,12 +463,12 @@ public class PostgreSqlSchemaComparer : IDatabaseSchemaComparer, ITransientDepen
     }
 
     /// <summary>
-    /// Model side of one table: columns keyed case-insensitively by name, plus its indexes in model
+    /// Model side of one table: columns keyed by exact name, plus its indexes in model
     /// order.
     /// </summary>
     private sealed class ModelTable
     {
-        public Dictionary<string, ColumnDto> Columns { get; } = new(StringComparer.OrdinalIgnoreCase);
+        public Dictionary<string, ColumnDto> Columns { get; } = new(StringComparer.Ordinal);
 
         public List<IndexDto> Indexes { get; } = new();
     }
