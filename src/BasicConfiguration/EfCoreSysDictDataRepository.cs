@@ -80,7 +80,7 @@ namespace RenraTia.BasicConfiguration
             // string is null or whitespace, the default order is used, and the true argument is
             // passed here where rows are the joined projection rather than bare entities.
             var sortingText = !string.IsNullOrWhiteSpace(sorting)
-                ? (ListSorting.Resolve(typeof(SysDictData), sorting) ?? SysDictDataConsts.GetDefaultSorting(true))
+                ? (ListSorting.Resolve(typeof(SysDictDataWithNavigationProperties), sorting) ?? SysDictDataConsts.GetDefaultSorting(true))
                 : SysDictDataConsts.GetDefaultSorting(true);
             // Dynamic LINQ parses sortingText at run time, so it must name members reachable from
             // the projected row type or the call throws.

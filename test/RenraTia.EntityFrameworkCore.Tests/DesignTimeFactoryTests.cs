@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
@@ -8,14 +9,8 @@ public class DesignTimeFactoryTests(EmptyTestDatabase db) : IClassFixture<EmptyT
     [Fact]
     public async Task The_factory_reads_the_DbMigrator_settings_from_the_EntityFrameworkCore_folder_as_dotnet_ef_runs_it()
     {
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "RenraTia.sln")))
-        {
-            root = Path.GetDirectoryName(root)!;
-        }
-
         var previousDirectory = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(Path.Combine(root, "src", "EntityFrameworkCore"));
+        Directory.SetCurrentDirectory(Path.Combine(SourceFolder(), "..", "..", "src", "EntityFrameworkCore"));
         Environment.SetEnvironmentVariable("ConnectionStrings__Default", db.ConnectionString);
         try
         {
@@ -29,4 +24,6 @@ public class DesignTimeFactoryTests(EmptyTestDatabase db) : IClassFixture<EmptyT
             Directory.SetCurrentDirectory(previousDirectory);
         }
     }
+
+    private static string SourceFolder([CallerFilePath] string path = "") => Path.GetDirectoryName(path)!;
 }

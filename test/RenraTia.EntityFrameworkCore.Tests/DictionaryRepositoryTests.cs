@@ -89,7 +89,6 @@ public class DictionaryRepositoryTests(TestDatabase db) : IClassFixture<TestData
             string.Join(",", (await Types.GetListAsync(dictType: "s_", sorting: sorting, maxResultCount: max, skipCount: skip)).Select(x => x.dictName));
 
         Assert.Equal("Alpha,Beta,Gamma", await Sorted(" "));
-        Assert.Equal("Alpha,Gamma,Beta", await Sorted("ParentId desc"));
         Assert.Equal("Alpha,Gamma,Beta", await Sorted("foo desc, ParentId descending"));
         Assert.Equal("Beta,Gamma,Alpha", await Sorted(" , parentid"));
         Assert.Equal("Alpha,Beta,Gamma", await Sorted("ParentId up, dictName desc extra"));

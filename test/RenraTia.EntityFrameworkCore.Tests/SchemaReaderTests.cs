@@ -29,7 +29,7 @@ public class SchemaReaderTests(EmptyTestDatabase db) : IClassFixture<EmptyTestDa
         var orders = tables[1];
         Assert.Equal(("orders", 3L), (orders.Comment, orders.EstimatedRowCount));
         Assert.Equal(
-            ["Id integer False  True True ", "Code character varying False 20 'new'::character varying False False order code", "Note text True  False False "],
+            ["Id integer False   True True ", "Code character varying False 20 'new'::character varying False False order code", "Note text True   False False "],
             orders.Columns.Select(c => $"{c.Name} {c.DataType} {c.IsNullable} {c.MaxLength} {c.DefaultValue} {c.IsIdentity} {c.IsPrimaryKey} {c.Comment}"));
         Assert.Equal(["OrderId True", "LineNo True", "Qty False"],
             tables[0].Columns.Select(c => $"{c.Name} {c.IsPrimaryKey}"));

@@ -3,11 +3,13 @@
 using System.Linq.Expressions;
 using System.Reflection;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Volo.Abp.Data;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.EntityFrameworkCore.Modeling;
 using Volo.Abp.MultiTenancy;
+using Volo.Abp.ObjectExtending;
 
 namespace Volo.Abp.EntityFrameworkCore;
 
@@ -33,6 +35,13 @@ public abstract class AbpDbContext<TDbContext> : DbContext, IEfCoreDbContext
     protected AbpDbContext(DbContextOptions<TDbContext> options)
         : base(options)
     {
+        ChangeTracker.Tracked += (_, e) =>
+        {
+            if (e.FromQuery)
+            {
+                CopyExtraProperties(e.Entry, toColumns: false);
+            }
+        };
     }
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
@@ -77,11 +86,38 @@ public abstract class AbpDbContext<TDbContext> : DbContext, IEfCoreDbContext
         return base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
     }
 
+    // Extra properties mapped to columns (ObjectExtensionManager) are saved to and loaded from them.
+    private static void CopyExtraProperties(EntityEntry entry, bool toColumns)
+    {
+        if (entry.Entity is not IHasExtraProperties entity)
+        {
+            return;
+        }
+
+        foreach (var mapping in ObjectExtensionManager.Instance.EfCoreMappings.Where(m => m.EntityType == entry.Metadata.ClrType))
+        {
+            var property = entry.Property(mapping.PropertyName);
+            if (!toColumns)
+            {
+                entity.ExtraProperties[mapping.PropertyName] = property.CurrentValue;
+            }
+            else if (entity.ExtraProperties.TryGetValue(mapping.PropertyName, out var value))
+            {
+                property.CurrentValue = value;
+            }
+        }
+    }
+
     private void ApplyAbpConcepts()
     {
         var now = DateTime.UtcNow;
         foreach (var entry in ChangeTracker.Entries().ToList())
         {
+            if (entry.State != EntityState.Deleted)
+            {
+                CopyExtraProperties(entry, toColumns: true);
+            }
+
             if (entry.State == EntityState.Added)
             {
                 if (entry.Entity is IHasCreationTime created && created.CreationTime == default)

@@ -25,19 +25,17 @@ public static class AbpEntityTypeBuilderExtensions
         (typeof(IMultiTenant), "TenantId"),
     ];
 
-    private static readonly ValueConverter<ExtraPropertyDictionary, string> ExtraPropertiesConverter =
-        new(d => ToJson(d), s => FromJson(s));
-
-    private static readonly ValueComparer<ExtraPropertyDictionary> ExtraPropertiesComparer =
-        new((a, b) => ToJson(a) == ToJson(b), d => ToJson(d).GetHashCode(), d => FromJson(ToJson(d)));
-
     public static void ConfigureByConvention(this EntityTypeBuilder b)
     {
         var type = b.Metadata.ClrType;
         if (typeof(IHasExtraProperties).IsAssignableFrom(type))
         {
+            // Extra properties mapped to columns of their own stay out of the JSON.
+            var mapped = ObjectExtensionManager.Instance.EfCoreMappings.Where(m => m.EntityType == type).Select(m => m.PropertyName).ToArray();
             b.Property<ExtraPropertyDictionary>("ExtraProperties").HasColumnName("ExtraProperties")
-                .HasColumnType("text").IsRequired().HasConversion(ExtraPropertiesConverter, ExtraPropertiesComparer);
+                .HasColumnType("text").IsRequired().HasConversion(
+                    new ValueConverter<ExtraPropertyDictionary, string>(d => ToJson(d, mapped), s => FromJson(s)),
+                    new ValueComparer<ExtraPropertyDictionary>((x, y) => ToJson(x, mapped) == ToJson(y, mapped), d => ToJson(d, mapped).GetHashCode(), d => FromJson(ToJson(d, mapped))));
         }
 
         if (typeof(IHasConcurrencyStamp).IsAssignableFrom(type))
@@ -61,7 +59,8 @@ public static class AbpEntityTypeBuilderExtensions
         }
     }
 
-    private static string ToJson(ExtraPropertyDictionary value) => JsonSerializer.Serialize(value);
+    private static string ToJson(ExtraPropertyDictionary value, string[] mapped) =>
+        JsonSerializer.Serialize(value.Where(p => !mapped.Contains(p.Key)).ToDictionary());
 
     private static ExtraPropertyDictionary FromJson(string value) =>
         string.IsNullOrEmpty(value) ? new() : JsonSerializer.Deserialize<ExtraPropertyDictionary>(value) ?? new();
