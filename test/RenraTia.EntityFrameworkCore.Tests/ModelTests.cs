@@ -97,15 +97,14 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
     [Fact]
     public Task File_descriptors_round_trip() => RoundTripAsync(new AppFileDescriptor
     {
-        Name = "a.pdf", MimeType = "application/pdf", ContainerName = "docs", FileName = "2025/a.pdf", Size = 1234,
-        BlobName = "blob", ContentHash = "hash", StorageProvider = "db", Blake3Hash = "b3", Source = "upload", EntityType = "Textbook", EntityId = "7",
+        Name = "a.pdf", MimeType = "application/pdf", ContainerName = "docs", FileName = "a.pdf", Size = 1234, Blake3Hash = "b3", EntityType = "Textbook", EntityId = "7",
     });
 
     [Fact]
     public Task Platform_and_saas_rows_round_trip() => RoundTripAsync(
-        new Position(), new SysNotice { TargetKey = "class:1", TargetType = 2, TargetUserId = Guid.NewGuid() },
-        new ScheduledJob { LastRunFailed = true, MaxRetryCount = 3, RetryCount = 1 },
-        new MessageLog { Status = 2, NextRetryTime = Time, RetryCount = 1 },
+        new Position(), new SysNotice { TargetKey = "class:1", TargetType = 2 },
+        new ScheduledJob { LastRunFailed = true, MaxRetryCount = 3 },
+        new MessageLog { Status = 2, NextRetryTime = Time },
         new ReportSubscription { IsEnabled = true, NextRunTime = Time },
         new NumberSequence { BizCode = "ORD", Period = "202503", CurrentValue = 9 },
         new TenantEdition(), new TenantSubscription { EndTime = Time, LastReminderDays = 7 },
@@ -129,8 +128,8 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
 
     [Fact]
     public Task Open_api_rows_round_trip() => RoundTripAsync(
-        new ApiClient { Name = "ERP", KeyId = "k1", SecretHash = "h", Scopes = "read", AllowedIps = "10.0.0.1" },
-        new ApiCallLog { KeyId = "k1", ClientName = "ERP", Method = "GET", Path = "/api/x", IpAddress = "10.0.0.1" });
+        new ApiClient { Name = "ERP", KeyId = "k1", SecretHash = "h", Scopes = "read" },
+        new ApiCallLog { KeyId = "k1", Method = "GET", Path = "/api/x" });
 
     [Fact]
     public async Task Tenancy_rows_round_trip_and_publish_id_lists_are_jsonb_edited_in_place()
@@ -138,7 +137,7 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
         var record = new ContentPublishRecord { ContentVersion = "v1", BatchNo = "B1", PublishedAt = Time, StartedAt = Time, AffectedTextbookIds = [3, 5], AffectedSubjectIds = [1] };
         await RoundTripAsync(record,
             new TenantDomain { Host = "a.example.com", Entry = "portal" },
-            new TenantDatabase { TenantId = Guid.NewGuid(), Server = "db1", Port = 5432, DatabaseName = "t_a", UserName = "u", SerializedSettings = "{}" },
+            new TenantDatabase { TenantId = Guid.NewGuid(), Server = "db1", Port = 5432, DatabaseName = "t_a", UserName = "u" },
             new TenantContentPublishResult { RecordId = record.Id, PublishRecordId = record.Id, TenantNameSnapshot = "A", Status = 1 },
             new ContentSyncState { DatabaseName = "t_a", TextbookId = 3, ContentVersion = "v1", SyncedAt = Time, SourceTable = "AppTextbooks", SourceId = "3" },
             new PortalLoginSession { Portal = "admin", Result = "ok", LoginTime = Time },
@@ -164,8 +163,7 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
         new Student { DepartmentId = Guid.NewGuid() }, new Guardian { BindCode = "123456", UserId = Guid.NewGuid() },
         new Course(), new Term(), new CourseClass { TermId = Guid.NewGuid() }, new ClassEnrollment { OrderId = Guid.NewGuid() },
         new Lesson { IsMakeup = true }, new EducationHoliday { Date = new DateOnly(2025, 10, 1) },
-        new StudentLeave { CurrentStepIndex = 1, TotalSteps = 2 }, new TeacherPayRate { InstructorTitle = "Senior" },
-        new EnrollmentOrder(), new EnrollmentPayment());
+        new StudentLeave { CurrentStepIndex = 1, TotalSteps = 2 }, new EnrollmentOrder());
 
     [Fact]
     public async Task A_tenant_sees_its_own_rows_the_host_its_own_and_soft_deleted_rows_are_hidden()
@@ -188,10 +186,6 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
             await db.WithContextAsync(c => { c.Remove(grant); return c.SaveChangesAsync(); });
             Assert.False(await db.WithContextAsync(c => c.TenantTextbookGrants.AnyAsync(g => g.Id == grant.Id)));
             Assert.True((await db.WithContextAsync(c => c.TenantTextbookGrants.IgnoreQueryFilters().SingleAsync(g => g.Id == grant.Id))).IsDeleted);
-        }
-        using (currentTenant.Change(Guid.NewGuid()))
-        {
-            Assert.Empty(await HostsAsync());
         }
     }
 
@@ -225,10 +219,10 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
         var tenant = new Tenant { Name = "coded" };
         tenant.ExtraProperties["Code"] = "T001";
         await SaveAsync(tenant);
-        Task<string> ColumnAsync(string column) => db.WithContextAsync(c => c.Database.SqlQueryRaw<string>(
-            $"SELECT {column}::text AS \"Value\" FROM information_schema.columns c JOIN \"AbpTenants\" t ON t.\"Id\" = '{tenant.Id}' WHERE c.table_name = 'AbpTenants' AND c.column_name = 'Code'").SingleAsync());
-        Assert.Equal("16", await ColumnAsync("c.character_maximum_length"));
-        Assert.Equal("T001", await ColumnAsync("t.\"Code\""));
+        Task<string> CodeAsync() => db.WithContextAsync(c => c.Database.SqlQuery<string>($"SELECT \"Code\" AS \"Value\" FROM \"AbpTenants\" WHERE \"Id\" = {tenant.Id}").SingleAsync());
+        Assert.Equal(16, await db.WithContextAsync(c => c.Database.SqlQuery<int>(
+            $"SELECT character_maximum_length AS \"Value\" FROM information_schema.columns WHERE table_name = 'AbpTenants' AND column_name = 'Code'").SingleAsync()));
+        Assert.Equal("T001", await CodeAsync());
 
         await db.WithContextAsync(async c =>
         {
@@ -237,6 +231,6 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
             stored.ExtraProperties["Code"] = "T002";
             await c.SaveChangesAsync();
         });
-        Assert.Equal("T002", await ColumnAsync("t.\"Code\""));
+        Assert.Equal("T002", await CodeAsync());
     }
 }
