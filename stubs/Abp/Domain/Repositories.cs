@@ -13,17 +13,11 @@ namespace Volo.Abp.Domain.Repositories
 
         Task<TEntity?> FindAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = true, CancellationToken cancellationToken = default);
 
-        Task<TEntity> GetAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default);
-
         Task<List<TEntity>> GetListAsync(bool includeDetails = false, CancellationToken cancellationToken = default);
-
-        Task<long> GetCountAsync(CancellationToken cancellationToken = default);
 
         Task<TEntity> InsertAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
 
         Task<TEntity> UpdateAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
-
-        Task DeleteAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
 
         Task DeleteManyAsync(IEnumerable<TKey> ids, bool autoSave = false, CancellationToken cancellationToken = default);
     }
@@ -46,15 +40,8 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
         public virtual async Task<TEntity?> FindAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = true, CancellationToken cancellationToken = default) =>
             await (await GetDbSetAsync()).SingleOrDefaultAsync(predicate, cancellationToken);
 
-        public virtual async Task<TEntity> GetAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default) =>
-            await (await GetDbSetAsync()).FindAsync([id], cancellationToken)
-            ?? throw new InvalidOperationException($"There is no {typeof(TEntity).Name} with id {id}.");
-
         public virtual async Task<List<TEntity>> GetListAsync(bool includeDetails = false, CancellationToken cancellationToken = default) =>
             await (await GetDbSetAsync()).ToListAsync(cancellationToken);
-
-        public virtual async Task<long> GetCountAsync(CancellationToken cancellationToken = default) =>
-            await (await GetDbSetAsync()).LongCountAsync(cancellationToken);
 
         public virtual async Task<TEntity> InsertAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default)
         {
@@ -68,12 +55,6 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
             (await GetDbSetAsync()).Update(entity);
             await SaveAsync(autoSave, cancellationToken);
             return entity;
-        }
-
-        public virtual async Task DeleteAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default)
-        {
-            (await GetDbSetAsync()).Remove(entity);
-            await SaveAsync(autoSave, cancellationToken);
         }
 
         // Loads the rows and removes them, so soft delete applies to each.

@@ -7,27 +7,19 @@ public interface ICurrentTenant
 {
     Guid? Id { get; }
 
-    string? Name { get; }
-
-    bool IsAvailable { get; }
-
-    IDisposable Change(Guid? id, string? name = null);
+    IDisposable Change(Guid? id);
 }
 
 public class CurrentTenant : ICurrentTenant, ISingletonDependency
 {
-    private readonly AsyncLocal<(Guid? Id, string? Name)> _current = new();
+    private readonly AsyncLocal<Guid?> _current = new();
 
-    public Guid? Id => _current.Value.Id;
+    public Guid? Id => _current.Value;
 
-    public string? Name => _current.Value.Name;
-
-    public bool IsAvailable => Id.HasValue;
-
-    public IDisposable Change(Guid? id, string? name = null)
+    public IDisposable Change(Guid? id)
     {
         var previous = _current.Value;
-        _current.Value = (id, name);
+        _current.Value = id;
         return new DisposeAction(() => _current.Value = previous);
     }
 }
