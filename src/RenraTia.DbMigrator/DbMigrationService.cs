@@ -3,6 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 using RenraTia.EntityFrameworkCore;
 using RenraTia.MultiTenancy;
 using RenraTia.MultiTenancy.Provisioning;
+using Volo.Abp;
 using Volo.Abp.Data;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.MultiTenancy;
@@ -23,7 +24,8 @@ public class DbMigrationService : ITransientDependency
         _provisioner = provisioner;
     }
 
-    public async Task MigrateAsync(TextWriter output)
+    // False when any tenant failed; a failure of the host database throws.
+    public async Task<bool> MigrateAsync(TextWriter output)
     {
         List<Guid> tenantIds;
         using (_currentTenant.Change(null))
@@ -43,15 +45,36 @@ public class DbMigrationService : ITransientDependency
             tenantIds = await dbContext.Set<TenantDatabase>().Select(x => x.TenantId).ToListAsync();
         }
 
+        var allSucceeded = true;
         foreach (var tenantId in tenantIds)
         {
-            await output.WriteLineAsync($"Tenant {tenantId}: database {(await _provisioner.EnsureDatabaseAsync(tenantId) ? "created" : "exists")}.");
-            var report = await _provisioner.MigrateAsync(tenantId);
-            await output.WriteLineAsync(report.Success
-                ? $"Tenant {tenantId}: migrated {report.DatabaseName} from {report.FromMigration ?? "(none)"} to {report.ToMigration}."
-                : $"Tenant {tenantId}: {report.ErrorStep} failed: {report.ErrorMessage}");
-            await _provisioner.SeedAsync(tenantId);
-            await output.WriteLineAsync($"Tenant {tenantId}: seeded.");
+            // One failing tenant is reported and the next one still runs.
+            var step = "EnsureDatabase";
+            try
+            {
+                await output.WriteLineAsync($"Tenant {tenantId}: database {(await _provisioner.EnsureDatabaseAsync(tenantId) ? "created" : "exists")}.");
+                step = "Migrate";
+                var report = await _provisioner.MigrateAsync(tenantId);
+                await output.WriteLineAsync(report.Success
+                    ? $"Tenant {tenantId}: migrated {report.DatabaseName} from {report.FromMigration ?? "(none)"} to {report.ToMigration}."
+                    : $"Tenant {tenantId}: {report.ErrorStep} failed: {report.ErrorMessage}");
+                if (!report.Success)
+                {
+                    allSucceeded = false;
+                    continue;
+                }
+
+                step = "Seed";
+                await _provisioner.SeedAsync(tenantId);
+                await output.WriteLineAsync($"Tenant {tenantId}: seeded.");
+            }
+            catch (Exception ex)
+            {
+                allSucceeded = false;
+                await output.WriteLineAsync($"Tenant {tenantId}: {step} failed: {(ex is BusinessException { Code: not null } business ? business.Code : ex.Message)}");
+            }
         }
+
+        return allSucceeded;
     }
 }

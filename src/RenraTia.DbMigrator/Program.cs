@@ -9,5 +9,5 @@ using var application = await AbpApplicationFactory.CreateAsync<RenraTiaDbMigrat
     options.Configuration.CommandLineArgs = args;
 });
 await application.InitializeAsync();
-await application.ServiceProvider.GetRequiredService<DbMigrationService>().MigrateAsync(Console.Out);
+Environment.ExitCode = await application.ServiceProvider.GetRequiredService<DbMigrationService>().MigrateAsync(Console.Out) ? 0 : 1;
 await application.ShutdownAsync();

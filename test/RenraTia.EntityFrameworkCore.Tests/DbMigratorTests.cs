@@ -13,15 +13,15 @@ namespace RenraTia.EntityFrameworkCore.Tests;
 public class DbMigratorTests(EmptyTestDatabase db) : IClassFixture<EmptyTestDatabase>
 {
     [Fact]
-    public async Task The_start_migrates_and_seeds_the_host_then_provisions_each_tenant_database()
+    public async Task The_start_migrates_and_seeds_the_host_then_provisions_each_tenant_database_and_reports_a_failing_one()
     {
         var output = new StringWriter();
         var start = db.Services.GetRequiredService<DbMigrationService>();
-        await start.MigrateAsync(output);
+        Assert.True(await start.MigrateAsync(output));
         Assert.Equal(["Host database migrated.", "Host database seeded."], output.ToString().Trim().Split(Environment.NewLine));
         Assert.Single(await db.WithContextAsync(c => c.Set<IdentityUser>().Where(u => u.TenantId == null).ToListAsync()));
 
-        var tenantId = Guid.NewGuid();
+        Guid tenantId = Guid.NewGuid(), failingId = Guid.NewGuid();
         var server = new NpgsqlConnectionStringBuilder(TestDatabase.Server);
         var tenantDb = new NpgsqlConnectionStringBuilder(TestDatabase.Server) { Database = db.Name + "_t" };
         await db.WithContextAsync(async c =>
@@ -33,18 +33,21 @@ public class DbMigratorTests(EmptyTestDatabase db) : IClassFixture<EmptyTestData
                 UserName = server.Username!,
                 EncryptedPassword = db.Services.GetRequiredService<IStringEncryptionService>().Encrypt(server.Password ?? "x"),
             });
+            c.Add(new TenantDatabase { TenantId = failingId, Server = server.Host!, Port = server.Port, DatabaseName = db.Name + "_f", UserName = "u", EncryptedPassword = "undecryptable" });
             await c.SaveChangesAsync();
         });
 
         try
         {
             output = new StringWriter();
-            await start.MigrateAsync(output);
+            Assert.False(await start.MigrateAsync(output));
             var lines = output.ToString().Trim().Split(Environment.NewLine);
-            Assert.Equal(5, lines.Length);
-            Assert.Equal($"Tenant {tenantId}: database created.", lines[2]);
-            Assert.StartsWith($"Tenant {tenantId}: migrated {tenantDb.Database} from (none) to ", lines[3]);
-            Assert.Equal($"Tenant {tenantId}: seeded.", lines[4]);
+            Assert.Equal(6, lines.Length);
+            Assert.Equal([$"Tenant {failingId}: EnsureDatabase failed: RenraTia:040014"], lines.Where(l => l.Contains(failingId.ToString())));
+            lines = lines.Where(l => l.StartsWith($"Tenant {tenantId}: ")).ToArray();
+            Assert.Equal($"Tenant {tenantId}: database created.", lines[0]);
+            Assert.StartsWith($"Tenant {tenantId}: migrated {tenantDb.Database} from (none) to ", lines[1]);
+            Assert.Equal($"Tenant {tenantId}: seeded.", lines[2]);
 
             await using var connection = new NpgsqlConnection(tenantDb.ConnectionString);
             await connection.OpenAsync();
