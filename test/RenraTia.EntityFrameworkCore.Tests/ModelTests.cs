@@ -19,6 +19,7 @@ using RenraTia.Sessions;
 using RenraTia.TextbookInfo;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
+using Volo.Abp.PermissionManagement;
 using Volo.Abp.TenantManagement;
 using Xunit;
 
@@ -173,15 +174,18 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
         var grant = new TenantTextbookGrant { TextbookId = 1 };
         using (currentTenant.Change(tenantId))
         {
-            await SaveAsync(new TenantDomain { Host = "tenant.example.org" }, grant);
+            await SaveAsync(new TenantDomain { Host = "tenant.example.org" }, grant, new PermissionGrant { Name = "tenant.example.org", ProviderName = "R", ProviderKey = "admin" });
         }
-        await SaveAsync(new TenantDomain { Host = "host.example.org" });
+        await SaveAsync(new TenantDomain { Host = "host.example.org" }, new PermissionGrant { Name = "host.example.org", ProviderName = "R", ProviderKey = "admin" });
 
         Task<List<string>> HostsAsync() => db.WithContextAsync(c => c.TenantDomains.Where(d => d.Host.EndsWith(".example.org")).Select(d => d.Host).ToListAsync());
+        Task<List<string>> GrantsAsync() => db.WithContextAsync(c => c.Set<PermissionGrant>().Where(g => g.Name.EndsWith(".example.org")).Select(g => g.Name).ToListAsync());
         Assert.Equal(["host.example.org"], await HostsAsync());
+        Assert.Equal(["host.example.org"], await GrantsAsync());
         using (currentTenant.Change(tenantId))
         {
             Assert.Equal(["tenant.example.org"], await HostsAsync());
+            Assert.Equal(["tenant.example.org"], await GrantsAsync());
             Assert.Equal(tenantId, (await db.WithContextAsync(c => c.TenantTextbookGrants.SingleAsync(g => g.Id == grant.Id))).TenantId);
             await db.WithContextAsync(c => { c.Remove(grant); return c.SaveChangesAsync(); });
             Assert.False(await db.WithContextAsync(c => c.TenantTextbookGrants.AnyAsync(g => g.Id == grant.Id)));

@@ -4,6 +4,8 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using Microsoft.EntityFrameworkCore.Metadata.Conventions;
 using Volo.Abp.Data;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Entities.Auditing;
@@ -53,11 +55,29 @@ public abstract class AbpDbContext<TDbContext> : DbContext, IEfCoreDbContext
         foreach (var entityType in entityTypes)
         {
             modelBuilder.Entity(entityType.ClrType).ConfigureByConvention();
-            ConfigureFiltersMethod.MakeGenericMethod(entityType.ClrType).Invoke(this, [modelBuilder]);
         }
     }
 
-    private void ConfigureFilters<TEntity>(ModelBuilder modelBuilder) where TEntity : class
+    // The filters go on when the model is finished, so entity types that a module's Configure* call
+    // adds after this OnModelCreating get them too.
+    protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
+    {
+        base.ConfigureConventions(configurationBuilder);
+        configurationBuilder.Conventions.Add(_ => new QueryFilterConvention(this));
+    }
+
+    private sealed class QueryFilterConvention(AbpDbContext<TDbContext> context) : IModelFinalizingConvention
+    {
+        public void ProcessModelFinalizing(IConventionModelBuilder modelBuilder, IConventionContext<IConventionModelBuilder> _)
+        {
+            foreach (var entityType in modelBuilder.Metadata.GetEntityTypes().Where(t => t.BaseType == null && !t.IsOwned()).ToList())
+            {
+                ConfigureFiltersMethod.MakeGenericMethod(entityType.ClrType).Invoke(context, [entityType.Builder]);
+            }
+        }
+    }
+
+    private void ConfigureFilters<TEntity>(IConventionEntityTypeBuilder builder) where TEntity : class
     {
         var softDelete = typeof(ISoftDelete).IsAssignableFrom(typeof(TEntity));
         var multiTenant = typeof(IMultiTenant).IsAssignableFrom(typeof(TEntity));
@@ -71,7 +91,7 @@ public abstract class AbpDbContext<TDbContext> : DbContext, IEfCoreDbContext
             : softDelete
                 ? e => !EF.Property<bool>(e, "IsDeleted")
                 : e => EF.Property<Guid?>(e, "TenantId") == CurrentTenantId;
-        modelBuilder.Entity<TEntity>().HasQueryFilter(filter);
+        builder.HasQueryFilter(filter);
     }
 
     public override int SaveChanges(bool acceptAllChangesOnSuccess)
