@@ -22,6 +22,7 @@ public class MigrationTests(EmptyTestDatabase db) : IClassFixture<EmptyTestDatab
         {
             await context.Database.MigrateAsync();
             Assert.Empty(await context.Database.GetPendingMigrationsAsync());
+            Assert.False(context.Database.HasPendingModelChanges());
             return context.Database.GetMigrations().ToList();
         });
         Assert.Equal(all.Count, (await db.WithContextAsync(c => c.Database.GetAppliedMigrationsAsync())).Count());
