@@ -1,13 +1,6 @@
 /*
- * Builds one EF Core model for the ABP identity, tenant-management, permission, setting, audit,
- * background-job, feature, OpenIddict and blob modules and for the application's own education,
- * textbook, dictionary, file, SaaS and platform entities. OnModelCreating first runs the base
- * setup and each module's Configure extension. It then applies configuration classes found in this
- * assembly and finally the explicit builder.Entity blocks, which set table names, lengths, indexes
- * and keys. Because EF Core merges repeated configuration of one entity and a later explicit
- * setting replaces an earlier one, the blocks here have the last word on table names. The
- * ReplaceDbContext attributes make the Identity and Tenant Management modules resolve to this
- * class, so their entities share its connection and can be joined with application entities.
+ * A piece of RenraTiaDbContext: the builder.Entity blocks of ConfigureEducationMappings (Student …
+ * ConsumptionAdjustRequest) and ConfigurePlatformMappings (AppLanguage … FileDescriptors).
  */
 using RenraTia.AppFileDescriptors;
 using RenraTia.BasicConfiguration;

@@ -8,15 +8,15 @@ namespace Volo.Abp.Security.Encryption
 {
     public interface IStringEncryptionService
     {
-        string? Encrypt(string? plainText, string? passPhrase = null, byte[]? salt = null);
-        string? Decrypt(string? cipherText, string? passPhrase = null, byte[]? salt = null);
+        string? Encrypt(string? plainText, string? passPhrase = null);
+        string? Decrypt(string? cipherText, string? passPhrase = null);
     }
 
     // AES-GCM: nonce (12 bytes), tag (16) and cipher text in one Base64 string; a wrong key or a
     // damaged input fails the tag check and throws.
     public class StringEncryptionService(IConfiguration configuration) : IStringEncryptionService, ITransientDependency
     {
-        public string? Encrypt(string? plainText, string? passPhrase = null, byte[]? salt = null)
+        public string? Encrypt(string? plainText, string? passPhrase = null)
         {
             if (plainText == null)
             {
@@ -27,12 +27,12 @@ namespace Volo.Abp.Security.Encryption
             var nonce = RandomNumberGenerator.GetBytes(12);
             var tag = new byte[16];
             var cipher = new byte[data.Length];
-            using var aes = new AesGcm(DeriveKey(passPhrase, salt), 16);
+            using var aes = new AesGcm(DeriveKey(passPhrase), 16);
             aes.Encrypt(nonce, data, cipher, tag);
             return Convert.ToBase64String([.. nonce, .. tag, .. cipher]);
         }
 
-        public string? Decrypt(string? cipherText, string? passPhrase = null, byte[]? salt = null)
+        public string? Decrypt(string? cipherText, string? passPhrase = null)
         {
             if (cipherText == null)
             {
@@ -41,14 +41,14 @@ namespace Volo.Abp.Security.Encryption
 
             var bytes = Convert.FromBase64String(cipherText);
             var plain = new byte[bytes.Length - 28];
-            using var aes = new AesGcm(DeriveKey(passPhrase, salt), 16);
+            using var aes = new AesGcm(DeriveKey(passPhrase), 16);
             aes.Decrypt(bytes.AsSpan(0, 12), bytes.AsSpan(28), bytes.AsSpan(12, 16), plain);
             return Encoding.UTF8.GetString(plain);
         }
 
-        private byte[] DeriveKey(string? passPhrase, byte[]? salt) => Rfc2898DeriveBytes.Pbkdf2(
+        private byte[] DeriveKey(string? passPhrase) => Rfc2898DeriveBytes.Pbkdf2(
             passPhrase ?? configuration["StringEncryption:DefaultPassPhrase"]!,
-            salt ?? "StringEncryption"u8.ToArray(), 10_000, HashAlgorithmName.SHA256, 32);
+            "StringEncryption"u8.ToArray(), 10_000, HashAlgorithmName.SHA256, 32);
     }
 }
 

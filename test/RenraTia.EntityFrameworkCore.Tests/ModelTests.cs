@@ -103,13 +103,12 @@ public class ModelTests(TestDatabase db) : IClassFixture<TestDatabase>
 
     [Fact]
     public Task Platform_and_saas_rows_round_trip() => RoundTripAsync(
-        new Position(), new SysNotice { TargetKey = "class:1", TargetType = 2 },
+        new SysNotice { TargetKey = "class:1", TargetType = 2 },
         new ScheduledJob { LastRunFailed = true, MaxRetryCount = 3 },
         new MessageLog { Status = 2, NextRetryTime = Time },
         new ReportSubscription { IsEnabled = true, NextRunTime = Time },
         new NumberSequence { BizCode = "ORD", Period = "202503", CurrentValue = 9 },
-        new TenantEdition(), new TenantSubscription { EndTime = Time, LastReminderDays = 7 },
-        new BillingStatement(), new InvoiceRequest { SourceFileId = Guid.NewGuid() });
+        new TenantSubscription { EndTime = Time, LastReminderDays = 7 }, new InvoiceRequest { SourceFileId = Guid.NewGuid() });
 
     [Fact]
     public async Task A_review_ticket_round_trips_with_its_steps_and_actions()

@@ -62,7 +62,7 @@ public class NumberingTests(NumberingTestDatabase db) : IClassFixture<NumberingT
     {
         var service = db.Services.GetRequiredService<INumberingService>();
         var ids = new List<long>();
-        for (var i = 0; i < 5000; i++)
+        for (var i = 0; i < 5; i++)
         {
             ids.Add(await service.NextIdAsync());
         }

@@ -10,11 +10,7 @@ public class DataSeedContext(Guid? tenantId = null)
 
     public Dictionary<string, object?> Properties { get; } = new();
 
-    public object? this[string name]
-    {
-        get => Properties.GetValueOrDefault(name);
-        set => Properties[name] = value;
-    }
+    public object? this[string name] => Properties.GetValueOrDefault(name);
 
     public virtual DataSeedContext WithProperty(string key, object value)
     {

@@ -48,15 +48,6 @@ namespace Volo.Abp.Domain.Entities
     public abstract class Entity<TKey> : Entity, IEntity<TKey>
     {
         public virtual TKey Id { get; set; } = default!;
-
-        protected Entity()
-        {
-        }
-
-        protected Entity(TKey id)
-        {
-            Id = id;
-        }
     }
 
     public interface IAggregateRoot : IEntity
@@ -68,14 +59,6 @@ namespace Volo.Abp.Domain.Entities
         public virtual ExtraPropertyDictionary ExtraProperties { get; protected set; } = new();
 
         public virtual string ConcurrencyStamp { get; set; } = Guid.NewGuid().ToString("N");
-
-        protected AggregateRoot()
-        {
-        }
-
-        protected AggregateRoot(TKey id) : base(id)
-        {
-        }
     }
 }
 
@@ -107,16 +90,12 @@ namespace Volo.Abp.Domain.Entities.Auditing
     {
         public virtual DateTime CreationTime { get; set; }
         public virtual Guid? CreatorId { get; set; }
-        protected CreationAuditedEntity() { }
-        protected CreationAuditedEntity(TKey id) : base(id) { }
     }
 
     public abstract class AuditedEntity<TKey> : CreationAuditedEntity<TKey>, IAudited
     {
         public virtual DateTime? LastModificationTime { get; set; }
         public virtual Guid? LastModifierId { get; set; }
-        protected AuditedEntity() { }
-        protected AuditedEntity(TKey id) : base(id) { }
     }
 
     public abstract class FullAuditedEntity<TKey> : AuditedEntity<TKey>, IFullAudited
@@ -124,24 +103,18 @@ namespace Volo.Abp.Domain.Entities.Auditing
         public virtual bool IsDeleted { get; set; }
         public virtual Guid? DeleterId { get; set; }
         public virtual DateTime? DeletionTime { get; set; }
-        protected FullAuditedEntity() { }
-        protected FullAuditedEntity(TKey id) : base(id) { }
     }
 
     public abstract class CreationAuditedAggregateRoot<TKey> : AggregateRoot<TKey>, ICreationAudited
     {
         public virtual DateTime CreationTime { get; set; }
         public virtual Guid? CreatorId { get; set; }
-        protected CreationAuditedAggregateRoot() { }
-        protected CreationAuditedAggregateRoot(TKey id) : base(id) { }
     }
 
     public abstract class AuditedAggregateRoot<TKey> : CreationAuditedAggregateRoot<TKey>, IAudited
     {
         public virtual DateTime? LastModificationTime { get; set; }
         public virtual Guid? LastModifierId { get; set; }
-        protected AuditedAggregateRoot() { }
-        protected AuditedAggregateRoot(TKey id) : base(id) { }
     }
 
     public abstract class FullAuditedAggregateRoot<TKey> : AuditedAggregateRoot<TKey>, IFullAudited
@@ -149,7 +122,5 @@ namespace Volo.Abp.Domain.Entities.Auditing
         public virtual bool IsDeleted { get; set; }
         public virtual Guid? DeleterId { get; set; }
         public virtual DateTime? DeletionTime { get; set; }
-        protected FullAuditedAggregateRoot() { }
-        protected FullAuditedAggregateRoot(TKey id) : base(id) { }
     }
 }

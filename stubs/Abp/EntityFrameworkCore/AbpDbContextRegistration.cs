@@ -7,7 +7,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Options;
 using Npgsql;
-using Npgsql.EntityFrameworkCore.PostgreSQL.Infrastructure;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
@@ -26,9 +25,9 @@ namespace Volo.Abp.EntityFrameworkCore
 
     public static class AbpDbContextOptionsPostgreSqlExtensions
     {
-        public static void UseNpgsql(this AbpDbContextOptions options, Action<NpgsqlDbContextOptionsBuilder>? npgsqlOptionsAction = null)
+        public static void UseNpgsql(this AbpDbContextOptions options)
         {
-            options.ConfigureProvider = (builder, connectionString) => builder.UseNpgsql(connectionString, npgsqlOptionsAction);
+            options.ConfigureProvider = (builder, connectionString) => builder.UseNpgsql(connectionString);
         }
     }
 
