@@ -46,6 +46,12 @@ public class DbMigrationService : ITransientDependency
         }
 
         var allSucceeded = true;
+        async Task ReportFailureAsync(Guid tenantId, string? step, string? error)
+        {
+            allSucceeded = false;
+            await output.WriteLineAsync($"Tenant {tenantId}: {step} failed: {error}");
+        }
+
         foreach (var tenantId in tenantIds)
         {
             // One failing tenant is reported and the next one still runs.
@@ -55,23 +61,20 @@ public class DbMigrationService : ITransientDependency
                 await output.WriteLineAsync($"Tenant {tenantId}: database {(await _provisioner.EnsureDatabaseAsync(tenantId) ? "created" : "exists")}.");
                 step = "Migrate";
                 var report = await _provisioner.MigrateAsync(tenantId);
-                await output.WriteLineAsync(report.Success
-                    ? $"Tenant {tenantId}: migrated {report.DatabaseName} from {report.FromMigration ?? "(none)"} to {report.ToMigration}."
-                    : $"Tenant {tenantId}: {report.ErrorStep} failed: {report.ErrorMessage}");
                 if (!report.Success)
                 {
-                    allSucceeded = false;
+                    await ReportFailureAsync(tenantId, report.ErrorStep, report.ErrorMessage);
                     continue;
                 }
 
+                await output.WriteLineAsync($"Tenant {tenantId}: migrated {report.DatabaseName} from {report.FromMigration ?? "(none)"} to {report.ToMigration}.");
                 step = "Seed";
                 await _provisioner.SeedAsync(tenantId);
                 await output.WriteLineAsync($"Tenant {tenantId}: seeded.");
             }
             catch (Exception ex)
             {
-                allSucceeded = false;
-                await output.WriteLineAsync($"Tenant {tenantId}: {step} failed: {(ex is BusinessException { Code: not null } business ? business.Code : ex.Message)}");
+                await ReportFailureAsync(tenantId, step, ex is BusinessException { Code: not null } business ? business.Code : ex.Message);
             }
         }
 
