@@ -10,7 +10,6 @@
  */
 using System;
 using System.Diagnostics;
-using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -428,14 +427,11 @@ public class TenantDatabaseProvisioner : ITenantDatabaseProvisioner, ITransientD
     /// </summary>
     protected virtual string BuildTenantConnectionString(ProvisionTarget config)
     {
-        return string.Format(
-            CultureInfo.InvariantCulture,
-            "Host={0};Port={1};Database={2};User ID={3};Password={4};Timeout=15;Command Timeout=60;Maximum Pool Size=10;Include Error Detail=true",
-            config.Server,
-            config.Port,
-            config.DatabaseName,
-            config.UserName,
-            config.Password);
+        return new NpgsqlConnectionStringBuilder
+        {
+            Host = config.Server, Port = config.Port, Database = config.DatabaseName, Username = config.UserName, Password = config.Password,
+            Timeout = 15, CommandTimeout = 60, MaxPoolSize = 10, IncludeErrorDetail = true,
+        }.ConnectionString;
     }
 
     /// <summary>
@@ -480,14 +476,11 @@ public class TenantDatabaseProvisioner : ITenantDatabaseProvisioner, ITransientD
             return _maintenanceConnectionFactory.BuildMaintenanceConnectionString();
         }
 
-        return string.Format(
-            CultureInfo.InvariantCulture,
-            "Host={0};Port={1};Database={2};User ID={3};Password={4};Timeout=15;Command Timeout=60;Maximum Pool Size=10;Include Error Detail=true",
-            config.Server,
-            config.Port,
-            "postgres",
-            config.UserName,
-            config.Password);
+        return new NpgsqlConnectionStringBuilder
+        {
+            Host = config.Server, Port = config.Port, Database = "postgres", Username = config.UserName, Password = config.Password,
+            Timeout = 15, CommandTimeout = 60, MaxPoolSize = 10, IncludeErrorDetail = true,
+        }.ConnectionString;
     }
 
     /// <summary>

@@ -43,7 +43,8 @@ public class ProvisioningTests(TestDatabase db) : IClassFixture<TestDatabase>
     public async Task Creates_migrates_seeds_and_probes_a_tenant_database()
     {
         var name = db.Name + "_p";
-        var tenantId = await AddTenantAsync(db, name);
+        // A password with ";" and "=" must reach the server as one value.
+        var tenantId = await AddTenantAsync(db, name, encryptedPassword: db.Services.GetRequiredService<IStringEncryptionService>().Encrypt("pa;ss=1"));
         var last = await db.WithContextAsync(c => Task.FromResult(c.Database.GetMigrations().Last()));
         try
         {
