@@ -23,6 +23,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
+using Volo.Abp.EntityFrameworkCore;
 using Volo.Abp.MultiTenancy;
 using Volo.Abp.TenantManagement;
 using Volo.Abp.Uow;
@@ -187,11 +188,11 @@ public class TenantContentSynchronizer : ITenantContentSynchronizer, ITransientD
                 // Created after the switch so the DbContext resolved from it is built for this
                 // tenant, which is exactly what the database-name check below verifies.
                 await using var scope = _serviceScopeFactory.CreateAsyncScope();
-                var ctx = scope.ServiceProvider.GetRequiredService<RenraTiaDbContext>();
                 var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
                 using var uowScope = uow.Begin(
                     requiresNew: true,
                     isTransactional: true);
+                var ctx = await scope.ServiceProvider.GetRequiredService<IDbContextProvider<RenraTiaDbContext>>().GetDbContextAsync();
 
                 // Compares the database name of this context's connection with the configured
                 // name, ignoring case. A mismatch returns before any statement runs, so no
@@ -346,9 +347,9 @@ WHERE NOT (""Id"" = ANY({snapshot.TextbookIds}))",
                 using (_currentTenant.Change(null))
                 {
                     await using var scope3 = _serviceScopeFactory.CreateAsyncScope();
-                    var ctx = scope3.ServiceProvider.GetRequiredService<RenraTiaDbContext>();
                     var uow = scope3.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
                     using var uowScope = uow.Begin(requiresNew: true, isTransactional: true);
+                    var ctx = await scope3.ServiceProvider.GetRequiredService<IDbContextProvider<RenraTiaDbContext>>().GetDbContextAsync();
                     foreach (var textbookId in snapshot.TextbookIds)
                     {
                         // Upserts on (DatabaseName, TextbookId), which PostgreSQL accepts only if

@@ -4,8 +4,9 @@
  * record through FindConfigAsync or GetConfigAsync, which also decrypts the stored password, and
  * then builds either a tenant connection string or a maintenance connection string from it.
  * EnsureDatabaseAsync goes through the maintenance connection. MigrateAsync and SeedAsync switch
- * the current tenant, open a fresh DI scope, and bind that scope's RenraTiaDbContext straight to
- * the tenant database before touching it. TestConnectionAsync uses a separate Npgsql connection
+ * the current tenant, open a fresh DI scope, and bind that scope's RenraTiaDbContext (for
+ * SeedAsync, the one its unit of work hands the seeders) straight to the tenant database before
+ * touching it. TestConnectionAsync uses a separate Npgsql connection
  * and counts a database as ready only when a migration history row exists.
  */
 using System;
@@ -21,6 +22,7 @@ using Volo.Abp;
 using Volo.Abp.Data;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
+using Volo.Abp.EntityFrameworkCore;
 using Volo.Abp.Identity;
 using Volo.Abp.MultiTenancy;
 using Volo.Abp.Security.Encryption;
@@ -190,7 +192,7 @@ public class TenantDatabaseProvisioner : ITenantDatabaseProvisioner, ITransientD
             using (var uow = unitOfWorkManager.Begin(true))
             {
                 // 种子在新的工作单元里跑，同样要先把这条上下文的连接串绑到目标租户库。
-                scope.ServiceProvider.GetRequiredService<RenraTiaDbContext>()
+                (await scope.ServiceProvider.GetRequiredService<IDbContextProvider<RenraTiaDbContext>>().GetDbContextAsync())
                     .Database.SetConnectionString(BuildTenantConnectionString(config));
 
                 // 管理员账号仍用项目默认值；由 ABP 顺带导入权限种子。
