@@ -93,7 +93,8 @@ public class PostgresCodeGenerationSchemaReader : ICodeGenerationSchemaReader, I
 
         await using var command = connection.CreateCommand();
         // Only ordinary tables (relkind 'r') in public are listed, so views are left out;
-        // reltuples is the planner's estimate kept by VACUUM and ANALYZE, not an exact count.
+        // reltuples is the planner's estimate kept by VACUUM and ANALYZE, not an exact count; its -1
+        // for a table never vacuumed or analysed is read as 0.
         command.CommandText = """
             SELECT c.relname AS table_name,
                    obj_description(c.oid) AS table_comment,
@@ -112,7 +113,7 @@ public class PostgresCodeGenerationSchemaReader : ICodeGenerationSchemaReader, I
                 Name = reader.GetString(0),
                 Schema = "public",
                 Comment = reader.IsDBNull(1) ? null : reader.GetString(1),
-                EstimatedRowCount = reader.IsDBNull(2) ? 0 : reader.GetInt64(2)
+                EstimatedRowCount = reader.IsDBNull(2) ? 0 : Math.Max(reader.GetInt64(2), 0)
             });
         }
 
