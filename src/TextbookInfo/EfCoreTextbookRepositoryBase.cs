@@ -67,9 +67,6 @@ namespace RenraTia.TextbookInfo
             int id,
             CancellationToken cancellationToken = default)
         {
-            var dbContext = await GetDbContextAsync();
-            var dbSet = await GetDbSetAsync();
-
             return (await GetQueryForNavigationPropertiesAsync())
                 .Where(b => b.Textbook.Id == id)
                 .FirstOrDefault();

@@ -62,9 +62,6 @@ namespace RenraTia.TextbookInfo
             int id,
             CancellationToken cancellationToken = default)
         {
-            var dbContext = await GetDbContextAsync();
-            var dbSet = await GetDbSetAsync();
-
             return (await GetQueryForNavigationPropertiesAsync())
                 .Where(b => b.Unit.Id == id)
                 .FirstOrDefault();

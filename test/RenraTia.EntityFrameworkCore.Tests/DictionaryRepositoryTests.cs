@@ -30,24 +30,24 @@ public class DictionaryRepositoryTests(TestDatabase db) : IClassFixture<TestData
     [Fact]
     public async Task Dictionary_repositories_list_count_and_delete_entries_with_their_type()
     {
-        var type = await AddType("Gender", "job_");
-        var male = await AddEntry("job_m", 2, type);
-        await AddEntry("job_f", 1, type);
+        var type = await AddType("Gender", "l_");
+        var male = await AddEntry("l_m", 2, type);
+        await AddEntry("l_f", 1, type);
 
-        var list = await Entries.GetListWithNavigationPropertiesAsync(dictType: "job_", sysDictTypeId: type);
-        Assert.Equal(["job_f", "job_m"], list.Select(x => x.SysDictData.dictLabel));
+        var list = await Entries.GetListWithNavigationPropertiesAsync(dictType: "l_", sysDictTypeId: type);
+        Assert.Equal(["l_f", "l_m"], list.Select(x => x.SysDictData.dictLabel));
         Assert.All(list, x => Assert.Equal("Gender", x.SysDictType!.dictName));
         Assert.Equal("Gender", (await Entries.GetWithNavigationPropertiesAsync(male.Id)).SysDictType!.dictName);
-        Assert.Equal(2, await Entries.GetCountAsync(dictType: "job_"));
-        Assert.Equal("Gender", Assert.Single(await Types.GetListAsync(dictType: "job_")).dictName);
+        Assert.Equal(2, await Entries.GetCountAsync(dictType: "l_"));
+        Assert.Equal("Gender", Assert.Single(await Types.GetListAsync(dictType: "l_")).dictName);
 
         await InUnitOfWork(async () =>
         {
             await Entries.DeleteAllAsync(sysDictTypeId: type);
-            await Types.DeleteAllAsync(dictType: "job_");
+            await Types.DeleteAllAsync(dictType: "l_");
         });
-        Assert.Equal(0, await Entries.GetCountAsync(dictType: "job_"));
-        Assert.Equal(0, await Types.GetCountAsync(dictType: "job_"));
+        Assert.Equal(0, await Entries.GetCountAsync(dictType: "l_"));
+        Assert.Equal(0, await Types.GetCountAsync(dictType: "l_"));
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Job 11: the schema comparer on a hand-altered migrated database, with an orphan history row,
+// The schema comparer on a hand-altered migrated database, with an orphan history row,
 // and on an empty database.
 using System.Text.Json;
 using Microsoft.EntityFrameworkCore;

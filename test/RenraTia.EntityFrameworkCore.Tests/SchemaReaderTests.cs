@@ -1,4 +1,4 @@
-// Job 10: the code-generation schema reader on hand-made tables.
+// The code-generation schema reader on hand-made tables.
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using RenraTia.Platform.CodeGeneration;

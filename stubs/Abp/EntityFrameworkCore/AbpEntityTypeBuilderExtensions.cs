@@ -48,7 +48,7 @@ public static class AbpEntityTypeBuilderExtensions
             b.Property<bool>("IsDeleted").HasColumnName("IsDeleted").HasDefaultValue(false);
         }
 
-        foreach (var (iface, name) in AuditColumns.Where(c => c.Interface.IsAssignableFrom(type)))
+        foreach (var (_, name) in AuditColumns.Where(c => c.Interface.IsAssignableFrom(type)))
         {
             b.Property(name).HasColumnName(name);
         }
