@@ -84,7 +84,7 @@ public class PostgresCodeGenerationSchemaReader : ICodeGenerationSchemaReader, I
         // Loads the whole schema on every call and returns the first name match ignoring case, or
         // null when nothing matches.
         var tables = await GetTablesAsync();
-        return tables.FirstOrDefault(x => string.Equals(x.Name, tableName, System.StringComparison.OrdinalIgnoreCase));
+        return tables.FirstOrDefault(x => string.Equals(x.Name, tableName, StringComparison.OrdinalIgnoreCase));
     }
 
     private static async Task<List<DbTableInfo>> ReadTablesAsync(DbConnection connection)
@@ -144,7 +144,7 @@ public class PostgresCodeGenerationSchemaReader : ICodeGenerationSchemaReader, I
         // is null.
         var parameter = command.CreateParameter();
         parameter.ParameterName = "tableName";
-        parameter.Value = (object?)tableName ?? System.DBNull.Value;
+        parameter.Value = (object?)tableName ?? DBNull.Value;
         command.Parameters.Add(parameter);
 
         await using var reader = await command.ExecuteReaderAsync();
@@ -161,11 +161,11 @@ public class PostgresCodeGenerationSchemaReader : ICodeGenerationSchemaReader, I
                 {
                     Name = reader.GetString(1),
                     DataType = reader.GetString(2),
-                    IsNullable = string.Equals(reader.GetString(3), "YES", System.StringComparison.OrdinalIgnoreCase),
+                    IsNullable = string.Equals(reader.GetString(3), "YES", StringComparison.OrdinalIgnoreCase),
                     MaxLength = reader.IsDBNull(4) ? null : reader.GetInt32(4),
                     DefaultValue = defaultValue,
-                    IsIdentity = (!reader.IsDBNull(6) && string.Equals(reader.GetString(6), "YES", System.StringComparison.OrdinalIgnoreCase))
-                        || (defaultValue is not null && defaultValue.StartsWith("nextval", System.StringComparison.OrdinalIgnoreCase)),
+                    IsIdentity = (!reader.IsDBNull(6) && string.Equals(reader.GetString(6), "YES", StringComparison.OrdinalIgnoreCase))
+                        || (defaultValue is not null && defaultValue.StartsWith("nextval", StringComparison.OrdinalIgnoreCase)),
                     Comment = reader.IsDBNull(7) ? null : reader.GetString(7)
                 }));
         }

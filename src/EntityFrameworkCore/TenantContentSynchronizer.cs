@@ -156,8 +156,8 @@ public class TenantContentSynchronizer : ITenantContentSynchronizer, ITransientD
             using (_currentTenant.Change(null))
             {
                 await using var scope = _serviceScopeFactory.CreateAsyncScope();
-                var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
-                using var uowScope = uow.Begin(requiresNew: true);
+                var unitOfWorkManager = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
+                using var uowScope = unitOfWorkManager.Begin(requiresNew: true);
 
                 var dbRepo = scope.ServiceProvider.GetRequiredService<IRepository<TenantDatabase, Guid>>();
                 // A missing TenantDatabase row is not an exception but a Fail result. The tenant's
@@ -167,17 +167,17 @@ public class TenantContentSynchronizer : ITenantContentSynchronizer, ITransientD
                 string? tenantName = null;
                 if (dbRow == null)
                 {
-                    var tenant0 = await scope.ServiceProvider.GetRequiredService<ITenantRepository>()
+                    var tenant = await scope.ServiceProvider.GetRequiredService<ITenantRepository>()
                         .FindAsync(tenantId, true, cancellationToken);
-                    tenantName = tenant0?.Name;
+                    tenantName = tenant?.Name;
                 }
                 await uowScope.CompleteAsync(cancellationToken);
 
                 if (dbRow == null)
                 {
-                    var label0 = string.IsNullOrWhiteSpace(tenantName)
+                    var tenantLabel = string.IsNullOrWhiteSpace(tenantName)
                         ? $"（Id={tenantId}）" : $"「{tenantName}」";
-                    return Fail("Connection", $"租户{label0}没有独立库配置行（AppTenantDatabases），无法同步。", sw.ElapsedMilliseconds);
+                    return Fail("Connection", $"租户{tenantLabel}没有独立库配置行（AppTenantDatabases），无法同步。", sw.ElapsedMilliseconds);
                 }
                 dbName = dbRow.DatabaseName;
             }
@@ -188,8 +188,8 @@ public class TenantContentSynchronizer : ITenantContentSynchronizer, ITransientD
                 // Created after the switch so the DbContext resolved from it is built for this
                 // tenant, which is exactly what the database-name check below verifies.
                 await using var scope = _serviceScopeFactory.CreateAsyncScope();
-                var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
-                using var uowScope = uow.Begin(
+                var unitOfWorkManager = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
+                using var uowScope = unitOfWorkManager.Begin(
                     requiresNew: true,
                     isTransactional: true);
                 var ctx = await scope.ServiceProvider.GetRequiredService<IDbContextProvider<RenraTiaDbContext>>().GetDbContextAsync();
@@ -346,10 +346,10 @@ WHERE NOT (""Id"" = ANY({snapshot.TextbookIds}))",
             {
                 using (_currentTenant.Change(null))
                 {
-                    await using var scope3 = _serviceScopeFactory.CreateAsyncScope();
-                    var uow = scope3.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
-                    using var uowScope = uow.Begin(requiresNew: true, isTransactional: true);
-                    var ctx = await scope3.ServiceProvider.GetRequiredService<IDbContextProvider<RenraTiaDbContext>>().GetDbContextAsync();
+                    await using var scope = _serviceScopeFactory.CreateAsyncScope();
+                    var unitOfWorkManager = scope.ServiceProvider.GetRequiredService<IUnitOfWorkManager>();
+                    using var uowScope = unitOfWorkManager.Begin(requiresNew: true, isTransactional: true);
+                    var ctx = await scope.ServiceProvider.GetRequiredService<IDbContextProvider<RenraTiaDbContext>>().GetDbContextAsync();
                     foreach (var textbookId in snapshot.TextbookIds)
                     {
                         // Upserts on (DatabaseName, TextbookId), which PostgreSQL accepts only if
@@ -367,7 +367,7 @@ ON CONFLICT (""DatabaseName"",""TextbookId"") DO UPDATE SET
                             cancellationToken);
                     }
 
-                    var dbRepo = scope3.ServiceProvider.GetRequiredService<IRepository<TenantDatabase, Guid>>();
+                    var dbRepo = scope.ServiceProvider.GetRequiredService<IRepository<TenantDatabase, Guid>>();
                     // The version on the TenantDatabase row is refreshed in the same ledger
                     // transaction. If the row is no longer found, only the per-textbook rows are
                     // written.
@@ -415,7 +415,7 @@ ON CONFLICT (""DatabaseName"",""TextbookId"") DO UPDATE SET
     // ---------------------------------------------------------------------
 
     private static string EnsureConcurrencyStamp(string? stamp)
-        => string.IsNullOrWhiteSpace(stamp) ? Guid.NewGuid().ToString("N") : stamp!;
+        => string.IsNullOrWhiteSpace(stamp) ? Guid.NewGuid().ToString("N") : stamp;
 
     /// <summary>
     /// 题库内容版本指纹：把快照里各实体的关键字段拼串后取 SHA-256 十六进制的前 32 位。

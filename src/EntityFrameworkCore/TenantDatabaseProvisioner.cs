@@ -14,7 +14,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Dapper;
 using RenraTia.MultiTenancy;
 using RenraTia.MultiTenancy.Provisioning;
 using Npgsql;
@@ -263,13 +262,13 @@ public class TenantDatabaseProvisioner : ITenantDatabaseProvisioner, ITransientD
 
             // 迁移历史表不存在等于库里没有表结构：这是「连接串指向了错的库」最常见的坑，
             // 这类连接不能判为就绪。
-            await using (var versionCommand = connection.CreateCommand())
+            await using (var migrationCommand = connection.CreateCommand())
             {
                 // Checking information_schema first keeps an empty database from raising an error
                 // on the missing table. The newest MigrationId is chosen by descending text order,
                 // which works because EF migration ids begin with a timestamp.
-                versionCommand.CommandText = "SELECT CASE WHEN EXISTS (SELECT 1 FROM information_schema.tables WHERE table_schema = 'public' AND table_name = '__EFMigrationsHistory') THEN (SELECT \"MigrationId\" FROM public.\"__EFMigrationsHistory\" ORDER BY \"MigrationId\" DESC LIMIT 1) ELSE NULL END";
-                result.LastAppliedMigration = await versionCommand.ExecuteScalarAsync(cancellationToken) as string;
+                migrationCommand.CommandText = "SELECT CASE WHEN EXISTS (SELECT 1 FROM information_schema.tables WHERE table_schema = 'public' AND table_name = '__EFMigrationsHistory') THEN (SELECT \"MigrationId\" FROM public.\"__EFMigrationsHistory\" ORDER BY \"MigrationId\" DESC LIMIT 1) ELSE NULL END";
+                result.LastAppliedMigration = await migrationCommand.ExecuteScalarAsync(cancellationToken) as string;
             }
 
             // A database that is reachable but has no migrations still reports failure, even

@@ -319,13 +319,10 @@ public class PostgreSqlSchemaComparer : IDatabaseSchemaComparer, ITransientDepen
     private async Task<List<MigrationDiffDto>> LoadMigrationDiffsAsync()
     {
         var result = new List<MigrationDiffDto>();
-        HashSet<string> applied;
-        HashSet<string> assemblyMigrations;
-
         using (var designContext = CreateDesignTimeContext())
         {
-            assemblyMigrations = designContext.Database.GetMigrations().ToHashSet(StringComparer.OrdinalIgnoreCase);
-            applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            var assemblyMigrations = designContext.Database.GetMigrations().ToHashSet(StringComparer.OrdinalIgnoreCase);
+            var applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
             // Any failure reading the history, such as a missing table on a fresh database, is
             // logged and treated as no applied migrations, so every assembly migration then shows
