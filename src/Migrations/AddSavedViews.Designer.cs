@@ -4,26 +4,13 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Volo.Abp.EntityFrameworkCore;
 
-namespace RenraTia.Migrations;
+#nullable disable
 
-public partial class AddSavedViews : Migration
+namespace RenraTia.Migrations
 {
-    protected override void Up(MigrationBuilder migrationBuilder)
+    [DbContext(typeof(RenraTiaDbContext))]
+    [Migration("20261110055457_AddSavedViews")]
+    public partial class AddSavedViews : Migration
     {
-        migrationBuilder.CreateTable(
-            name: "AppSavedViews",
-            columns: table => new
-            {
-                Id = table.Column<Guid>(type: "uuid", nullable: false)
-            },
-            constraints: table =>
-            {
-                table.PrimaryKey("PK_AppSavedViews", x => x.Id);
-            });
-    }
-
-    protected override void Down(MigrationBuilder migrationBuilder)
-    {
-        migrationBuilder.DropTable(name: "AppSavedViews");
     }
 }

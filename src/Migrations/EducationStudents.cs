@@ -12,6 +12,12 @@ namespace RenraTia.Migrations
     [Migration("20261103233000_EducationStudents")]
     public partial class EducationStudents : Migration
     {
+        // Adds nothing to the base constructor's work.
+        public EducationStudents()
+        {
+
+        }
+
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(

@@ -2,15 +2,19 @@
  * Changes the AppFileDescriptors table. Up adds two nullable text columns and then a three-column
  * index. Down removes them in reverse order, so each step only touches objects that still exist.
  */
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using RenraTia.EntityFrameworkCore;
+
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
-    [global::Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(global::RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
-    [global::Microsoft.EntityFrameworkCore.Migrations.Migration("20261103082635_FileStorageLocation")]
-    public partial class FileStorageLocation : global::Microsoft.EntityFrameworkCore.Migrations.Migration
+    [DbContext(typeof(RenraTiaDbContext))]
+    [Migration("20261103082635_FileStorageLocation")]
+    public partial class FileStorageLocation : Migration
     {
         /// <inheritdoc />
-        protected override void Up(global::Microsoft.EntityFrameworkCore.Migrations.MigrationBuilder migrationBuilder)
+        protected override void Up(MigrationBuilder migrationBuilder)
         {
             // The column is nullable, so existing rows stay valid without a value. The column type
             // enforces the 64-character limit at the database level.
@@ -37,7 +41,7 @@ namespace RenraTia.Migrations
         }
 
         /// <inheritdoc />
-        protected override void Down(global::Microsoft.EntityFrameworkCore.Migrations.MigrationBuilder migrationBuilder)
+        protected override void Down(MigrationBuilder migrationBuilder)
         {
             // The index is dropped first because it depends on ContentHash, which is removed next.
             migrationBuilder.DropIndex(

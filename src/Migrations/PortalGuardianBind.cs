@@ -31,7 +31,7 @@ namespace RenraTia.Migrations
 
             // Nullable uuid, and no foreign key is declared here, so the value is not checked
             // against any user table.
-            migrationBuilder.AddColumn<System.Guid>(
+            migrationBuilder.AddColumn<Guid>(
                 name: "UserId",
                 table: "AppGuardians",
                 type: "uuid",

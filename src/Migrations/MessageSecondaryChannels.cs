@@ -12,13 +12,13 @@ namespace RenraTia.Migrations
 {
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261104141751_P12_3MessageSecondaryChannels")]
-    public partial class P12_3MessageSecondaryChannels : Migration
+    public partial class MessageSecondaryChannels : Migration
     {
         /// <summary>
         /// EF Core creates migrations through a public parameterless constructor, and this one does
         /// no setup.
         /// </summary>
-        public P12_3MessageSecondaryChannels()
+        public MessageSecondaryChannels()
         {
         }
 

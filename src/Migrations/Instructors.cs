@@ -11,7 +11,7 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
     [Migration("20261105020000_P13_1Instructor")]
-    public partial class P13_1Instructor : Migration
+    public partial class Instructors : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

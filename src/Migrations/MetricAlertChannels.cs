@@ -10,7 +10,7 @@ namespace RenraTia.Migrations
 {
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261106024538_P17_3MetricAlertChannels")]
-    public partial class P17_3MetricAlertChannels : Migration
+    public partial class MetricAlertChannels : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

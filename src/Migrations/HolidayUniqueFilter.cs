@@ -13,7 +13,7 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261104122712_P12_2HolidayUniqueFilter")]
-    public partial class P12_2HolidayUniqueFilter : Migration
+    public partial class HolidayUniqueFilter : Migration
     {
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)

@@ -5,14 +5,12 @@
 
 using Microsoft.EntityFrameworkCore.Migrations;
 
-#nullable disable
-
 namespace RenraTia.Migrations
 {
     /// <inheritdoc />
     [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
     [Migration("20261104130000_P12_2TeacherPayRate")]
-    public partial class P12_2TeacherPayRate : Migration
+    public partial class TeacherPayRates : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

@@ -11,9 +11,9 @@ namespace RenraTia.Migrations
 {
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261105150513_P16_4MetricSample")]
-    public partial class P16_4MetricSample : Migration
+    public partial class MetricSamples : Migration
     {
-        public P16_4MetricSample()
+        public MetricSamples()
         {
         }
 

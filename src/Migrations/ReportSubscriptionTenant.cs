@@ -16,7 +16,7 @@ namespace RenraTia.Migrations
 {
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261105115030_P16_2b_ReportSubscriptionTenant")]
-    public partial class P16_2b_ReportSubscriptionTenant : Migration
+    public partial class ReportSubscriptionTenant : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

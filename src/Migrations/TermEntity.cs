@@ -14,7 +14,7 @@ namespace RenraTia.Migrations
     /// <inheritdoc />
     [Microsoft.EntityFrameworkCore.Infrastructure.DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
     [Migration("20261106040000_P18_1TermEntity")]
-    public partial class P18_1TermEntity : Migration
+    public partial class TermEntity : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

@@ -13,7 +13,7 @@ namespace RenraTia.Migrations
 {
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261104100000_P11_4EnrollmentDailyClosing")]
-    public partial class P11_4EnrollmentDailyClosing : Migration
+    public partial class EnrollmentDailyClosings : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

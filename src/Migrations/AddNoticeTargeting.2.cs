@@ -1,7 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace RenraTia.Migrations;
-
-public partial class AddNoticeTargeting : Migration
-{
-}

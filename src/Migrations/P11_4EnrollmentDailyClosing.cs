@@ -1,8 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace RenraTia.Migrations
-{
-    public partial class P11_4EnrollmentDailyClosing : Migration
-    {
-    }
-}
