@@ -24,6 +24,7 @@ using RenraTia.Security;
 using RenraTia.Sessions;
 using RenraTia.TextbookInfo;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Volo.Abp.AuditLogging.EntityFrameworkCore;
 using Volo.Abp.BackgroundJobs.EntityFrameworkCore;
@@ -55,7 +56,7 @@ public partial class RenraTiaDbContext :
         builder.ApplyConfigurationsFromAssembly(typeof(RenraTiaDbContext).Assembly);
 
         // 学员实体配置
-        builder.Entity<Education.Student>(b =>
+        builder.Entity<Student>(b =>
         {
             // The education entities from here on get only a table name and schema in this method.
             // Keys, lengths and relations come from EF Core conventions or from configuration
@@ -65,7 +66,7 @@ public partial class RenraTiaDbContext :
         });
 
         // 监护人实体配置
-        builder.Entity<Education.Guardian>(b =>
+        builder.Entity<Guardian>(b =>
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Guardians", RenraTiaConsts.DbSchema);
             b.Property(x => x.BindCode).HasMaxLength(6);
@@ -74,13 +75,13 @@ public partial class RenraTiaDbContext :
         });
 
         // 课程实体配置
-        builder.Entity<Education.Course>(b =>
+        builder.Entity<Course>(b =>
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Courses", RenraTiaConsts.DbSchema);
         });
 
         // 班级实体配置
-        builder.Entity<Education.CourseClass>(b =>
+        builder.Entity<CourseClass>(b =>
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Classes", RenraTiaConsts.DbSchema);
             b.HasIndex(x => x.DepartmentId);
@@ -88,12 +89,12 @@ public partial class RenraTiaDbContext :
         });
 
         // 学期实体配置
-        builder.Entity<Education.Term>(b =>
+        builder.Entity<Term>(b =>
         {
             b.ToTable(RenraTiaConsts.DbTablePrefix + "Terms", RenraTiaConsts.DbSchema);
         });
         // 报名实体配置
-        builder.Entity<Education.ClassEnrollment>(b =>
+        builder.Entity<ClassEnrollment>(b =>
         {
             // No relationships between the enrolment, order, payment, refund and daily-closing
             // tables are declared in this method, so their foreign keys follow conventions or the
@@ -102,11 +103,11 @@ public partial class RenraTiaDbContext :
         });
 
          // 订单/支付/退款/日结
-         builder.Entity<Education.EnrollmentOrder>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentOrders", RenraTiaConsts.DbSchema); });
-         builder.Entity<Education.EnrollmentOrderItem>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentOrderItems", RenraTiaConsts.DbSchema); });
-         builder.Entity<Education.EnrollmentPayment>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentPayments", RenraTiaConsts.DbSchema); });
-         builder.Entity<Education.EnrollmentRefund>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentRefunds", RenraTiaConsts.DbSchema); });
-         builder.Entity<Education.EnrollmentDailyClosing>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentDailyClosings", RenraTiaConsts.DbSchema); });
+         builder.Entity<EnrollmentOrder>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentOrders", RenraTiaConsts.DbSchema); });
+         builder.Entity<EnrollmentOrderItem>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentOrderItems", RenraTiaConsts.DbSchema); });
+         builder.Entity<EnrollmentPayment>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentPayments", RenraTiaConsts.DbSchema); });
+         builder.Entity<EnrollmentRefund>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentRefunds", RenraTiaConsts.DbSchema); });
+         builder.Entity<EnrollmentDailyClosing>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "EnrollmentDailyClosings", RenraTiaConsts.DbSchema); });
 
         // 薪资履约（教师档期 / 自动排课规则 / 真实上课 / 固定周课表 / 学员请假）
         builder.Entity<TeacherPayRate>(b => { b.ToTable(RenraTiaConsts.DbTablePrefix + "TeacherPayRates", RenraTiaConsts.DbSchema); });
@@ -213,7 +214,7 @@ public partial class RenraTiaDbContext :
             b.Property(x => x.ScopeValue).HasMaxLength(2000);
 
             // 引用教材ID列表：int[] 以 jsonb 字符串存储，显式配置列类型、值转换器与值比较器
-            var intArrayComparer = new Microsoft.EntityFrameworkCore.ChangeTracking.ValueComparer<int[]>(
+            var intArrayComparer = new ValueComparer<int[]>(
                 (left, right) => left.SequenceEqual(right),
                 array => array.Aggregate(0, (hash, id) => HashCode.Combine(hash, id)),
                 array => array.ToArray()

@@ -155,8 +155,8 @@ public partial class RenraTiaDbContext : AbpDbContext<RenraTiaDbContext>, ITenan
         {
             b.ToTable("AppFileDescriptors");
             b.ConfigureByConvention();
-            b.Property(x => x.Name).IsRequired().HasMaxLength(255);
-            b.Property(x => x.MimeType).IsRequired().HasMaxLength(128);
+            b.Property(x => x.Name).IsRequired().HasMaxLength(AppFileDescriptorConsts.MaxNameLength);
+            b.Property(x => x.MimeType).IsRequired().HasMaxLength(AppFileDescriptorConsts.MaxMimeTypeLength);
             // BlobName, ContentHash and StorageProvider are not required, so a record can exist
             // before its content is stored.
             b.Property(x => x.BlobName).HasMaxLength(64);
