@@ -10,9 +10,9 @@ using RenraTia.EntityFrameworkCore;
 
 namespace RenraTia.Migrations
 {
+    /// <inheritdoc />
     [DbContext(typeof(RenraTiaDbContext))]
     [Migration("20261106105118_AddContentPublishAffectedSubjects")]
-    /// <inheritdoc />
     public partial class AddContentPublishAffectedSubjects : Migration
     {
         /// <inheritdoc />

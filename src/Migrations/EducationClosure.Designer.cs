@@ -8,9 +8,9 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace RenraTia.Migrations
 {
+    /// <inheritdoc />
     [DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
     [Migration("20261104033521_EducationClosure")]
-    /// <inheritdoc />
     public partial class EducationClosure : Migration
     {
     }

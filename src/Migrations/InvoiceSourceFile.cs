@@ -9,9 +9,9 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace RenraTia.Migrations
 {
+    /// <inheritdoc />
     [DbContext(typeof(RenraTia.EntityFrameworkCore.RenraTiaDbContext))]
     [Migration("20261103074858_InvoiceSourceFile")]
-    /// <inheritdoc />
     public partial class InvoiceSourceFile : Migration
     {
         /// <inheritdoc />
